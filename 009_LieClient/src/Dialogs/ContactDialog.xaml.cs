@@ -1,0 +1,20 @@
+using IBU.LIE.Domain.Kernel;
+using Lie.Client.Domain.Base;
+using System.Windows.Controls;
+using Lie.Client.Dialogs.Editors;
+using Lie.Client.Domain.Client;
+using Lie.Client.Legacy.Texts;
+
+namespace Lie.Client.Dialogs
+{
+    /// <summary>
+    /// None means no contact is being edited. Edit and New tell an existing contact apart from one
+    /// being created.
+    /// </summary>
+    public enum ContactEditMode
+        {
+            None,
+            Edit,
+            New
+        }
+}
