@@ -102,7 +102,7 @@ namespace Talsara.Animations.Animations
             transformGroup.Children.Add(scaleTransform);
             transformGroup.Children.Add(rotateTransform);
 
-            currentState = element.ThreadSafeTagGet();
+            currentState = ThreadSafety.ThreadSafeTagGet(element);
             // The Tag value replaces the first read, so state stored on the element by an earlier
             // instance is shared with this one.
             currentState = element.Tag as TransformInfo;

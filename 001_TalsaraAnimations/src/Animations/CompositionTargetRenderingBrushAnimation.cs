@@ -14,6 +14,11 @@ namespace Talsara.Animations.Animations
         {
         }
 
+        public CompositionTargetRenderingBrushAnimation(Action<Brush> oUpdateTargetAction, DateTime oStartAt, Brush oFrom, Brush oTo, TimeSpan oDuration, IEasingFunction oEasingFunction = null)
+            : base(oUpdateTargetAction, oStartAt, oFrom, oTo, oDuration, oEasingFunction)
+        {
+        }
+
         public CompositionTargetRenderingBrushAnimation(Action<Brush> oUpdateTargetAction, Brush oFrom, Brush oTo, TimeSpan oDuration, IEasingFunction oEasingFunction = null)
             : base(oUpdateTargetAction, default(TimeSpan), oFrom, oTo, oDuration, oEasingFunction)
         {

@@ -34,7 +34,7 @@ namespace Talsara.Animations.Animations
         {
             // NaN or infinite ends cannot be interpolated meaningfully, so the end value is
             // returned.
-            if (double.IsNaN(From) || double.IsNaN(To) || double.IsInfinity(To) || double.IsInfinity(To)) return To;
+            if (double.IsNaN(From) || double.IsNaN(To) || double.IsInfinity(From) || double.IsInfinity(To)) return To;
 
             // A duration of 1 ms or less jumps to the end value.
             if (Duration.TotalMilliseconds > 1)

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Talsara.Animations.Animations;
-using Talsara.Animations.Easings;
 
 namespace Talsara.Animations.Animations
 {

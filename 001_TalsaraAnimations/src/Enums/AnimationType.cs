@@ -2,10 +2,6 @@ using System;
 
 namespace Talsara.Animations.Enums
 {
-	/// <summary>
-	/// Scale is 3, the bits of All and Translation together, so a HasFlag test cannot tell Scale
-	/// from that pair.
-	/// </summary>
 	[Flags]
 	public enum AnimationType
 	{
@@ -15,7 +11,7 @@ namespace Talsara.Animations.Enums
 
 		Translation = 2,
 
-		Scale = 3,
+		Scale = 8,
 
 		Rotation = 4
 	}
