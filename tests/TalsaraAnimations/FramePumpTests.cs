@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Talsara.Animations.Animations;
 using Talsara.Animations.Core;
 using Talsara.Animations.Enums;
@@ -76,7 +75,7 @@ namespace Lie.Tests.TalsaraAnimations
         {
             var types = new[] { AnimationType.All, AnimationType.Translation, AnimationType.Scale, AnimationType.Rotation };
             foreach (var a in types)
-                Assert.Empty(types.Where(b => b != a && a.HasFlag(b)));
+                Assert.DoesNotContain(types, b => b != a && a.HasFlag(b));
         }
     }
 }
