@@ -189,7 +189,7 @@ namespace Talsara.Base
         private void OnEnabledChanged()
         {
             if (EnabledChanged != null)
-                EnabledChanged(this, EventArgs.Empty);
+                EnabledChanged(this, System.EventArgs.Empty);
         }
 
         public void Dispose()

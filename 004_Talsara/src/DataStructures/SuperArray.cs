@@ -48,11 +48,10 @@ namespace Talsara.DataStructures
 
             // Example: 3 chunks of 4 elements give maxLength 12.
             var maxLength = this.chunks.Count * chunkSize;
-            // A negative length means "everything from the start of the first chunk", not
-            // "everything after the offset".
+            // A negative length means "everything after the offset".
             if (length < 0)
             {
-                this.length = maxLength;
+                this.length = maxLength - offset;
             }
             else
             {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Timers;
 using Talsara.Tools;
 using Timer = System.Timers.Timer;
 
@@ -94,7 +92,7 @@ namespace Talsara.LeakPrevention
             }
         }
 
-        private void HandleGcApproachingCollection(object sender, EventArgs e)
+        private void HandleGcApproachingCollection(object sender, System.EventArgs e)
         {
             CheckWeakObjects();
         }

@@ -30,7 +30,7 @@ namespace Talsara.LeakPrevention
 
         public EventHandler Handler { get; private set; }
 
-        public void Invoke(object sender, EventArgs e)
+        public void Invoke(object sender, System.EventArgs e)
         {
             // The local strong reference keeps the target alive for the duration of the call.
             var @ref = (TTarget)TargetRef.Target;
@@ -63,7 +63,7 @@ namespace Talsara.LeakPrevention
             base.Dispose(managed);
         }
 
-        private delegate void OpenEventHandler(TTarget @this, object sender, EventArgs e);
+        private delegate void OpenEventHandler(TTarget @this, object sender, System.EventArgs e);
     }
 
     public class WeakEventHandler<TTarget, TArgs> : WeakEventHandlerBase, IWeakEventHandler<TArgs> where TTarget : class

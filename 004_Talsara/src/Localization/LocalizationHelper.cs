@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -88,7 +87,7 @@ namespace Talsara.Localization
             return GetLocalizedString(key, culture);
         }
 
-        public static string GetLocalizedString(string key)
+        public static string GetLocalizedString(this string key)
         {
             return GetLocalizedString(key, CurrentCulture, DEFAULT_ASSEMBLY);
         }

@@ -1,6 +1,5 @@
 namespace Talsara.Reflection
 {
-    using System;
     using System.Linq.Expressions;
 
     /// <summary>

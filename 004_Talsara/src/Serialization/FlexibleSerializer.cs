@@ -16,7 +16,7 @@ namespace Talsara.Serialization
 
     public static class FlexibleSerializer
     {
-        public static T DeepCopy<T>(T obj, SerializerType typeOfSerializer, params Type[] additionalTypes) where T : class
+        public static T DeepCopy<T>(T obj, SerializerType typeOfSerializer = SerializerType.DataContract, params Type[] additionalTypes) where T : class
         {
             var serializer = GetSerializer(typeOfSerializer, additionalTypes);
             return serializer.DeepCopy(obj);
@@ -136,6 +136,11 @@ namespace Talsara.Serialization
             foreach (PropertyInfo propertyInfo in propertyInfos)
             {
                 Type propertyType = propertyInfo.PropertyType;
+                if (propertyInfo.GetIndexParameters().Length > 0)
+                {
+                    continue;
+                }
+
                 if (TryAdd(propertyInfo.PropertyType, knownTypes))
                 {
                     continue;
@@ -151,7 +156,7 @@ namespace Talsara.Serialization
 
                 if (subEnumerable != null)
                 {
-                    foreach (object enumObj in subEnumerable)
+                    foreach (object enumObj in subEnumerable.Cast<object>().Where(o => o != null))
                     {
                         GetAllTypesInObjectTree(enumObj, knownTypes);
                     }

@@ -9,15 +9,15 @@ namespace Talsara.Tools
 		#region Methods
 
 		/// <summary>
-		/// Prüfroutine, ob eine Netzwerkkarte angesteckt ist.
+		/// Prüfroutine, ob die angegebene Adresse per Ping erreichbar ist.
 		/// </summary>
-		/// <returns>True wenn das Netzwerk erreichbar ist</returns>
+		/// <returns>True wenn die Adresse erreichbar ist</returns>
 		public static bool Ping(string url)
 		{
 			try
 			{
 				var ping = new Ping();
-				var reply = ping.Send("127.0.0.1");
+				var reply = ping.Send(url);
 				var result = reply != null && reply.Status == IPStatus.Success;
 
 				return result;

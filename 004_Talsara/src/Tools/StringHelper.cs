@@ -1,6 +1,5 @@
 using Talsara.Extensions;
 
-using JetBrains.Annotations;
 
 namespace Talsara.Tools
 {

@@ -15,6 +15,10 @@ namespace Talsara.UI
         Ok = 1,
         Cancel = 2,
         Yes = 4,
-        No = 8
+        No = 8,
+        OkCancel = Ok | Cancel,
+        YesNo = Yes | No,
+        NoYesCommands = No | Yes,
+        NoYesCancelCommands = No | Yes | Cancel
     }
 }

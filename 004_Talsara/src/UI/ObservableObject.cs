@@ -359,7 +359,7 @@ namespace Talsara.UI
             // check and the call.
             var handler = enabledChanged;
             if (handler != null)
-                handler(this, EventArgs.Empty);
+                handler(this, System.EventArgs.Empty);
         }
 
         #endregion Notify Enabled State

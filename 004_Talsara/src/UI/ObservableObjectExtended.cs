@@ -1,14 +1,11 @@
 #region Using Directives
 using System;
 using System.ComponentModel;
-using System.ComponentModel.DataAnnotations;
-using System.Diagnostics.CodeAnalysis;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Talsara.Attributes;
 using Talsara.Reflection;
-using Talsara.UI;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Collections.ObjectModel;
@@ -22,9 +19,9 @@ namespace Talsara.UI
     [CLSCompliant(true)]
     public class ObservableObjectExtended : ObservableObject, IDisposable
     {
-        private readonly Collection<string> collectedProperties = new Collection<string>();
-        private readonly object             locker              = new object();
-        private readonly Dictionary<string, object> propertyValues = new Dictionary<string, object>();
+        private Collection<string> collectedProperties = new Collection<string>();
+        private object             locker              = new object();
+        private Dictionary<string, object> propertyValues = new Dictionary<string, object>();
         protected ObservableObjectExtended()
         {
             // InitializeInternal must run before Initialize. An override of Initialize that calls
@@ -137,6 +134,19 @@ namespace Talsara.UI
 
         protected virtual void Initialize()
         {
+        }
+
+        /// <summary>
+        /// Deserialisation runs neither field initialisers nor the constructor, so the store is
+        /// set up here before the members are read in.
+        /// </summary>
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            collectedProperties = new Collection<string>();
+            locker = new object();
+            propertyValues = new Dictionary<string, object>();
+            InitializeInternal();
         }
 
         protected bool SetAndRaisePropertyChanged<T>(T value, Expression<Func<T>> propertyExpresssion)

@@ -287,7 +287,7 @@ namespace Talsara.UI
         protected void OnCloseOverlayRequested()
         {
             // Handlers receive this view model as the sender, not Content.
-            if (closeOverlayRequested != null) { closeOverlayRequested(this, EventArgs.Empty); }
+            if (closeOverlayRequested != null) { closeOverlayRequested(this, System.EventArgs.Empty); }
         }
 
         #endregion Methods

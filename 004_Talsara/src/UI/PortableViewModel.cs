@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading.Tasks;
-using Talsara;
 using Talsara.UI.Commands;
 using Talsara.UI.Events;
 
@@ -133,7 +132,7 @@ namespace Talsara.UI
             // Does nothing when no view is subscribed.
             if (closeRequested != null)
             {
-                closeRequested(this, EventArgs.Empty);
+                closeRequested(this, System.EventArgs.Empty);
             }
         }
 

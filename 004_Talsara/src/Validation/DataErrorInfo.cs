@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
 using System.Linq;
-using System.Linq.Expressions;
 
 using Talsara.Localization;
 
@@ -51,7 +49,7 @@ namespace Talsara.Validation
             // Order of preference: localized resource, then literal ErrorMessage, then a
             // placeholder naming the attribute type and the instance.
             var messages = invalidItems.Select(invalid => new { invalid, message = invalid.ErrorMessage }).
-                Select(a => new { a, translatedMessage = LocalizationHelper.GetLocalizedString(a.invalid.ErrorMessageResourceName) })
+                Select(a => new { a, translatedMessage = a.invalid.ErrorMessageResourceName == null ? null : LocalizationHelper.GetLocalizedString(a.invalid.ErrorMessageResourceName) })
                 .Select(a => a.translatedMessage ?? a.a.message ?? string.Format("No message! ({0} on {1})", a.a.invalid.GetType(), instance));
             return string.Join(Environment.NewLine, messages);
         }

@@ -1,6 +1,4 @@
 using System;
-using System.Reflection.Emit;
-using Talsara.Serialization.Base;
 
 namespace Talsara.Serialization.FastJson
 {

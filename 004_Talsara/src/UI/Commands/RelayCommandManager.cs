@@ -67,7 +67,7 @@ namespace Talsara.UI.Commands
         /// <returns>
         ///     Void.
         /// </returns>
-        public static void OnRequerySuggested(object sender, EventArgs args)
+        public static void OnRequerySuggested(object sender, System.EventArgs args)
         {
             // The field is read twice, so a handler removed by another thread in between can leave
             // this null at the call.

@@ -6,7 +6,7 @@ namespace Talsara.UI.Events
     /// Carries a confirmation prompt and the action to run if the user agrees; Canceled is only
     /// stored here, and Execute does not check it.
     /// </summary>
-    public class ConfirmationEventArgs : EventArgs
+    public class ConfirmationEventArgs : System.EventArgs
     {
         #region Fields
 

@@ -5,7 +5,7 @@ namespace Talsara.UI.Events
     /// <summary>
     /// Event args with a message.
     /// </summary>
-    public class MessageEventArgs : EventArgs
+    public class MessageEventArgs : System.EventArgs
     {
         /// <summary>
         /// Creates a new message event args.

@@ -1,11 +1,9 @@
-using System;
-
 namespace Talsara.UI.Events
 {
     /// <summary>
     /// Hands an overlay request to the view. The request is fixed at construction.
     /// </summary>
-    public class OverlayRequestEventArgs : EventArgs
+    public class OverlayRequestEventArgs : System.EventArgs
     {
         public OverlayRequestEventArgs(OverlayRequest request)
         {

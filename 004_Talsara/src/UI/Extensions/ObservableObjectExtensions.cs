@@ -1,5 +1,3 @@
-using System.Linq.Expressions;
-
 namespace Talsara.UI.Extensions
 {
     public static class ObservableObjectExtensions
