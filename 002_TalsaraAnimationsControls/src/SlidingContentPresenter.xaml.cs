@@ -140,10 +140,10 @@ namespace Talsara.Animations.Controls
 
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)
         {
-            // The fixed key coalesces resize bursts for 50 ms and is shared by all instances; the
-            // work is then deferred to the dispatcher so it sees the final size.
+            // The key, one per instance, coalesces resize bursts for 50 ms; the work is then
+            // deferred to the dispatcher so it sees the final size.
             DelayHelper.DoOnlyOnce(
-                "{043DDBB3-7BDD-4411-8B65-8DF691887908}",
+                "{043DDBB3-7BDD-4411-8B65-8DF691887908}" + GetHashCode(),
                 () =>
                     {
                         Dispatcher.BeginInvoke(

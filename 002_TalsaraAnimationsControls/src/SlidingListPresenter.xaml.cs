@@ -27,10 +27,7 @@ namespace Talsara.Animations.Controls
 
         ~SlidingListPresenter()
         {
-            if (Application.Current != null && Application.Current.MainWindow != null)
-            {
-                WeakEventManager<Window, SizeChangedEventArgs>.RemoveHandler(Application.Current.MainWindow, "SizeChanged", OnSizeChanged);
-            }
+            WeakEventManager<SlidingListPresenter, SizeChangedEventArgs>.RemoveHandler(this, "SizeChanged", OnSizeChanged);
         }
 
         #endregion
@@ -164,6 +161,12 @@ namespace Talsara.Animations.Controls
             if (self == null)
             {
                 return;
+            }
+
+            var oldCollection = args.OldValue as INotifyCollectionChanged;
+            if (oldCollection != null)
+            {
+                oldCollection.CollectionChanged -= self.HandleCollectionChanges;
             }
 
             self.SetItemSource(args.NewValue);
@@ -321,10 +324,10 @@ namespace Talsara.Animations.Controls
 
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)
         {
-            // The fixed key coalesces bursts of size changes into one repositioning after 50 ms.
-            // The key is a literal, so it is shared by every instance of this control.
+            // The key, one per instance, coalesces bursts of size changes into one repositioning
+            // after 50 ms.
             DelayHelper.DoOnlyOnce(
-                "{564883C3-4F4F-46BF-81EE-66AD29507E71}",
+                "{564883C3-4F4F-46BF-81EE-66AD29507E71}" + GetHashCode(),
                 UpdateItemPositions,
                 50);
         }

@@ -163,7 +163,10 @@ namespace Talsara.Animations.Controls
                 // Only handlers attached by the instance itself are detached here. The collection
                 // handler is removed so that the collection no longer holds a reference to this
                 // control.
-                this.SizeChanged -= this.HandleSizeChanged;
+                WeakEventManager<FrameworkElement, SizeChangedEventArgs>.RemoveHandler(
+                    this, 
+                    "SizeChanged", 
+                    this.HandleSizeChanged);
                 var instructions = this.Instructions as ObservableCollection<TrayInstruction>;
                 if (instructions != null)
                 {
