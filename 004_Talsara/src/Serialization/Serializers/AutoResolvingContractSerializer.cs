@@ -7,8 +7,8 @@ using Talsara.Serialization.Base;
 namespace Talsara.Serialization.Serializers
 {
     /// <summary>
-    /// DataContractSerializer that writes types it does not know with their full and assembly
-    /// names and resolves them again on reading, so no known types need declaring.
+    /// DataContractSerializer that writes the types of polymorphic members with their full and
+    /// assembly names and resolves them again on reading, so no known types need declaring.
     /// </summary>
     public sealed class AutoResolvingContractSerializer : SerializerBase, IContractSerializer, ITypedSerializer
     {
@@ -42,10 +42,6 @@ namespace Talsara.Serialization.Serializers
         {
             public override bool TryResolveType(Type type, Type declaredType, DataContractResolver knownTypeResolver, out XmlDictionaryString typeName, out XmlDictionaryString typeNamespace)
             {
-                if (knownTypeResolver.TryResolveType(type, declaredType, null, out typeName, out typeNamespace))
-                {
-                    return true;
-                }
                 var dictionary = new XmlDictionary();
                 typeName = dictionary.Add(type.FullName);
                 typeNamespace = dictionary.Add(type.Assembly.FullName);

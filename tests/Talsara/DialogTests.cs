@@ -1,0 +1,50 @@
+using Talsara.UI;
+using Talsara.UI.Commands;
+using Xunit;
+
+namespace Lie.Tests.TalsaraTests
+{
+    public class DialogTests
+    {
+        [Fact]
+        public void CommandsSetTheDialogResultAndRequestClosing()
+        {
+            var dialog = new OverlayDialogViewModel { DialogOptions = DialogOptions.NoYesCancelCommands };
+            int closeRequests = 0;
+            dialog.CloseOverlayRequested += (s, e) => closeRequests++;
+
+            Assert.Null(dialog.OkCommand);
+            dialog.YesCommand.Execute(null);
+            Assert.Equal(DialogResult.Yes, dialog.DialogResult);
+            dialog.CancelCommand.Execute(null);
+
+            Assert.Equal(DialogResult.Cancel, dialog.DialogResult);
+            Assert.Equal(2, closeRequests);
+        }
+
+        [Fact]
+        public void CommandsCannotExecuteWhileTheDialogIsDisabled()
+        {
+            var dialog = new OverlayDialogViewModel { DialogOptions = DialogOptions.OkCancel };
+
+            dialog.Enabled = false;
+
+            Assert.False(dialog.OkCommand.CanExecute(null));
+            Assert.False(dialog.CancelCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void GenericRelayCommandPassesTheParameterOrItsDefault()
+        {
+            string executed = null;
+            var command = new RelayCommand<string>(p => executed = p, p => p != "no", "default");
+
+            Assert.False(command.CanExecute("no"));
+            Assert.True(command.CanExecute(null));
+            command.Execute(null);
+            Assert.Equal("default", executed);
+            command.Execute("x");
+            Assert.Equal("x", executed);
+        }
+    }
+}
