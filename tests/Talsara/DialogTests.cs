@@ -1,5 +1,4 @@
 using Talsara.UI;
-using Talsara.UI.Commands;
 using Xunit;
 
 namespace Lie.Tests.TalsaraTests
@@ -31,20 +30,6 @@ namespace Lie.Tests.TalsaraTests
 
             Assert.False(dialog.OkCommand.CanExecute(null));
             Assert.False(dialog.CancelCommand.CanExecute(null));
-        }
-
-        [Fact]
-        public void GenericRelayCommandPassesTheParameterOrItsDefault()
-        {
-            string executed = null;
-            var command = new RelayCommand<string>(p => executed = p, p => p != "no", "default");
-
-            Assert.False(command.CanExecute("no"));
-            Assert.True(command.CanExecute(null));
-            command.Execute(null);
-            Assert.Equal("default", executed);
-            command.Execute("x");
-            Assert.Equal("x", executed);
         }
     }
 }

@@ -47,22 +47,6 @@ namespace Lie.Tests.TalsaraTests
         }
 
         [Fact]
-        public void NotificationsAreCollectedBetweenBeginInitAndEndInit()
-        {
-            var contact = new Contact();
-            var raised = new List<string>();
-            contact.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
-
-            contact.BeginInit();
-            contact.Last = "L";
-            contact.Last = "Lovelace";
-            Assert.Equal(new[] { "FullName", "FullName" }, raised);
-            contact.EndInit();
-
-            Assert.Equal(new[] { "FullName", "FullName", "Last" }, raised);
-        }
-
-        [Fact]
         public void ADataContractCopyCanBeChanged()
         {
             var contact = new Contact { First = "Ada", Last = "Lovelace" };

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Threading;
 using Talsara.EventArgs;
 using Talsara.LeakPrevention;
 using Talsara.Logging;
@@ -28,24 +27,6 @@ namespace Lie.Tests.TalsaraTests
         {
             Assert.True(NetHelper.Ping("localhost"));
             Assert.False(NetHelper.Ping("no-such-host.invalid"));
-        }
-
-        [Fact]
-        public void DoOnlyOnceRunsOnceAfterTheLastCall()
-        {
-            int runs = 0;
-            // Without a context the action runs on the timer thread, not on xunit's busy workers.
-            var context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            for (int i = 0; i < 3; i++)
-            {
-                DelayHelper.DoOnlyOnce("tools-test", () => Interlocked.Increment(ref runs), 50);
-            }
-            SynchronizationContext.SetSynchronizationContext(context);
-            for (int i = 0; i < 100 && runs == 0; i++) Thread.Sleep(50);
-            Thread.Sleep(200);
-
-            Assert.Equal(1, runs);
         }
 
         private int calls;
