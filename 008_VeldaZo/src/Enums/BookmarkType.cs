@@ -11,5 +11,6 @@ namespace VeldaZo.Enums
         MergeField,
         LCASystemBoundaryTable,
         LCAValueTable,
+        StandardTable,
     }
 }

@@ -13,5 +13,9 @@ namespace VeldaZo.Enums
         LockedByAnotherUser,
         NoChanges,
         NotFound,
+        UserNotAuthorized,
+        DatabaseSaveChangesError,
+        SuccessLockingRemoved,
+        AuthorNotFound,
     }
 }

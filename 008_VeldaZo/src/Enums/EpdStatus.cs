@@ -16,6 +16,7 @@ namespace VeldaZo.Enums
         ToExpire,
         Expired,
         Withdrawn,
-        PublishedInactive
+        PublishedInactive,
+        PassedVerificationRemovedFromAssuranceSystem
     }
 }

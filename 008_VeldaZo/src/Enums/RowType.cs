@@ -7,5 +7,6 @@ namespace VeldaZo.Enums
     {
         DataRow = 0,
         FreeRow,
+        StandardEngineeringProperty,
     }
 }
