@@ -30,7 +30,7 @@ namespace Lie.Client.Converter
                     return DoubleValueTemplate; 
                 case ValueType.String:
                     return StringValueTemplate;
-                case ValueType.TwoDoubles:
+                case ValueType.Range:
                     return RangeTemplate;
                 // Every other value type falls back to the default template.
                 default:

@@ -21,7 +21,7 @@ namespace Lie.Client.Converter
                 return null;
 
             // The server name becomes a full URL for the author logo image type.
-            var image = ImageHelper.GetImageUrl(serverImageName, ImageType.AuthorLogo);
+            var image = ImageHelper.GetImageUrl(serverImageName, ImageType.Companylogo);
 
             // Makes a blocking network call on every conversion; when the check fails, the
             // placeholder image is shown.

@@ -189,7 +189,7 @@ namespace Lie.Client.Dialogs
                                                              City = this.contact.City,
                                                              Comment = this.editor.Comment,
                                                              Country = this.contact.Country,
-                                                             ContactModificationRequestType = this.createNew ? ContactModificationRequestType.CreateContactInfo : ContactModificationRequestType.UpdateContactInfo,
+                                                             ContactModificationRequestType = this.createNew ? ContactModificationRequestType.New : ContactModificationRequestType.Modification,
                                                              Email = this.contact.Email,
                                                              Fax = this.contact.Fax,
                                                              HouseNumber = this.contact.HouseNumber,
@@ -213,16 +213,16 @@ namespace Lie.Client.Dialogs
 
                 switch (result)
                 {
-                    case EpdResultType.Success:
+                    case EpdResultType.Succeeded:
                         this.editor.Mode = ContactEditorMode.Successful;
                         // The result stays visible for five seconds before the dialog closes.
                         await Task.Delay(5000);
                         break;
-                    case EpdResultType.InvalidRequestData:
+                    case EpdResultType.InvalidData:
                     case EpdResultType.UserNotAuthorized:
-                    case EpdResultType.UnknownError:
+                    case EpdResultType.Failed:
                     case EpdResultType.DatabaseSaveChangesError:
-                    case EpdResultType.ContactNotFound:
+                    case EpdResultType.NotFound:
                     case EpdResultType.AuthorNotFound:
                         this.editor.Mode = ContactEditorMode.Faulted;
                         this.editor.Message = $"Fault reason: {result}";

@@ -338,7 +338,7 @@ namespace Lie.Client.Domain
             var result = new LegalPersonWrapper(new LegalPersonPoco
             {
                 Id = Guid.NewGuid(),
-                Country = CountryEnumeration.Deutschland.ToString()
+                Country = CountryEnumeration.Germany.ToString()
             });
             Data.Add(result.Data);
             // Uses the field, so Authors must have been read at least once before or this throws

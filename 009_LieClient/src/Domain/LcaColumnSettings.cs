@@ -888,7 +888,7 @@ namespace Lie.Client.Domain
         }
 
         /// <summary>
-        /// The value is true only when the open document's status is Released and the signed-in
+        /// The value is true only when the open document's status is InVerification and the signed-in
         /// role is exactly "Inspector" (case-sensitive). It is static and reads global state, so a
         /// binding will not update on its own when status or login changes.
         /// </summary>
@@ -896,7 +896,7 @@ namespace Lie.Client.Domain
         {
             get
             {
-                if (!new HashSet<EpdStatus> { EpdStatus.Released }.Contains(EditViewModel.Instance.Document.Data.Status))
+                if (!new HashSet<EpdStatus> { EpdStatus.InVerification }.Contains(EditViewModel.Instance.Document.Data.Status))
                 {
                     return false;
                 }

@@ -85,10 +85,10 @@ namespace Lie.Client.Domain
 			{
 				if (string.IsNullOrWhiteSpace(this.Data.Country))
 				{
-					return CountryEnumeration.NonValued;
+					return CountryEnumeration.None;
 				}
 				// Enum.Parse throws when the stored text is not the name of a member;
-				// whitespace-only text counts as NonValued.
+				// whitespace-only text counts as None.
 				return
 					(CountryEnumeration) Enum.Parse(typeof (CountryEnumeration), this.Data.Country);
 			}
@@ -106,7 +106,7 @@ namespace Lie.Client.Domain
 
 		/// <summary>
 		/// Builds a new dictionary on each read, looking up the current language through
-		/// "CountryDisplayName" plus the member name; NonValued is left out.
+		/// "CountryDisplayName" plus the member name; None is left out.
 		/// </summary>
 		public static IDictionary<CountryEnumeration, string> CountryEnumerationValues
 		{
@@ -115,7 +115,7 @@ namespace Lie.Client.Domain
 				IDictionary<CountryEnumeration, string> values = new Dictionary<CountryEnumeration, string>();
 				foreach (CountryEnumeration countryEnumeration in Enum.GetValues(typeof(CountryEnumeration)))
 				{
-					if (countryEnumeration == CountryEnumeration.NonValued)
+					if (countryEnumeration == CountryEnumeration.None)
 					{
 						continue;
 					}
@@ -355,7 +355,7 @@ namespace Lie.Client.Domain
 			{
 				if (string.IsNullOrWhiteSpace(this.Data.Country))
 				{
-					return CountryEnumeration.NonValued;
+					return CountryEnumeration.None;
 				}
 				return (CountryEnumeration) Enum.Parse(typeof (CountryEnumeration), this.Data.Country);
 			}
@@ -376,7 +376,7 @@ namespace Lie.Client.Domain
 				IDictionary<CountryEnumeration, string> values = new Dictionary<CountryEnumeration, string>();
 				foreach (CountryEnumeration countryEnumeration in Enum.GetValues(typeof(CountryEnumeration)))
 				{
-					if (countryEnumeration == CountryEnumeration.NonValued)
+					if (countryEnumeration == CountryEnumeration.None)
 					{
 						continue;
 					}

@@ -36,7 +36,7 @@ namespace Lie.Client.Domain
         /// </summary>
         public StandardRowWrapper():this(new StandardRowPoco())
         {
-            ValueType = ValueType.Text;
+            ValueType = ValueType.String;
         }
 
         public StandardRowWrapper(StandardRowPoco data) : base(data)
@@ -59,22 +59,22 @@ namespace Lie.Client.Domain
         }
 
         /// <summary>
-        /// Only rows of type Poco can be deleted; rows of type Column can instead be hidden or
+        /// Only rows of type FreeRow can be deleted; rows of type DataRow can instead be hidden or
         /// retyped.
         /// </summary>
         public bool CanBeRemoved
         {
-            get { return Data.RowType == RowType.Poco; }
+            get { return Data.RowType == RowType.FreeRow; }
         }
 
         public bool CanChangeVisibility
         {
-            get { return Data.RowType == RowType.Column; }
+            get { return Data.RowType == RowType.DataRow; }
         }
 
         public bool CanChangeType
         {
-            get { return Data.RowType == RowType.Column; }
+            get { return Data.RowType == RowType.DataRow; }
         }
 
         public string DisplayValue

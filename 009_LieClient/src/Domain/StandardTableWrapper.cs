@@ -165,7 +165,7 @@ namespace Lie.Client.Domain {
 		public void AddNewRow() {
 			// The new key is the highest existing key plus one. For example, keys 0, 1 and 2 give
 			// 3. UpdateOrderKeys renumbers everything afterwards anyway.
-			var newStandardRow = new StandardRowPoco() { RowType = VeldaZo.Enums.RowType.NotLinked, IsVisible = true, ValueType = VeldaZo.Enums.ValueType.String, OrderKey = (from it in Data.Rows.DefaultIfEmpty(new StandardRowPoco()) select it.OrderKey).Max() + 1 };
+			var newStandardRow = new StandardRowPoco() { RowType = VeldaZo.Enums.RowType.FreeRow, IsVisible = true, ValueType = VeldaZo.Enums.ValueType.String, OrderKey = (from it in Data.Rows.DefaultIfEmpty(new StandardRowPoco()) select it.OrderKey).Max() + 1 };
 			Data.Rows.Add(newStandardRow);
 			var row = new StandardRowWrapper(newStandardRow);
 			System.Windows.WeakEventManager<StandardRowWrapper, EventArgs>.AddHandler(row, "DocumentUpdateRequired", FireDocumentUpdateRequired);

@@ -154,7 +154,7 @@ namespace Lie.Client.ViewModels
 
                             // On success the dialog closes first, then the caller refreshes
                             // through AfterUploadAction.
-                            if (uploadResult.Result == EpdResultType.Success)
+                            if (uploadResult.Result == EpdResultType.Succeeded)
                             {
                                 this.OnCloseOverlayRequested();
                                 this.AfterUploadAction?.Invoke();

@@ -135,7 +135,7 @@ namespace Lie.Client.ViewModels
                                     () => Resources.DocumentAttachmentEditMessageSavingAttachment);
                             var uploadResult = EpdAttachmentService.Instance.StoreEpdAttachment(documentAttachment, fileContent);
 
-                            if (uploadResult.Result == EpdResultType.Success)
+                            if (uploadResult.Result == EpdResultType.Succeeded)
                             {
                                 // On success the dialog closes first, then the caller refreshes
                                 // through AfterSaveAction.

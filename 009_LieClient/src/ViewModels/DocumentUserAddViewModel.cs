@@ -126,7 +126,7 @@ namespace Lie.Client.ViewModels
       {
         IDictionary<EpdRoleType, string> result = new Dictionary<EpdRoleType, string>();
 
-        result.Add(EpdRoleType.Reader, LocalizationHelper.GetLocalizedString<string>(() => Resources.EpdRoleTypeReadOnly));
+        result.Add(EpdRoleType.ReadOnly, LocalizationHelper.GetLocalizedString<string>(() => Resources.EpdRoleTypeReadOnly));
         result.Add(EpdRoleType.Editor, LocalizationHelper.GetLocalizedString<string>(() => Resources.EpdRoleTypeEditor));
         result.Add(EpdRoleType.Administrator, LocalizationHelper.GetLocalizedString<string>(() => Resources.EpdRoleTypeAdministrator));
 
@@ -244,7 +244,7 @@ namespace Lie.Client.ViewModels
                 Lastname = string.Empty;
                 UserId = Guid.Empty;
                 LanguageCodeDisplay = string.Empty;
-                SalutationSelection = GenderType.Undefined;
+                SalutationSelection = GenderType.None;
                 ShowFoundUserData = false;
                 ShowInputFields = true;
             }
@@ -259,7 +259,7 @@ namespace Lie.Client.ViewModels
                 return;
             }
 
-            if (EpdRole == global::VeldaZo.Enums.EpdRoleType.Undefined)
+            if (EpdRole == global::VeldaZo.Enums.EpdRoleType.None)
             {
                 ErrorMessage = LocalizationHelper.GetLocalizedString<string>(() => Resources.DocumentUserAddTextErrorSelectRole);
                 return;
@@ -272,7 +272,7 @@ namespace Lie.Client.ViewModels
                 return;
             }
 
-            if (SalutationSelection == global::VeldaZo.Enums.GenderType.Undefined)
+            if (SalutationSelection == global::VeldaZo.Enums.GenderType.None)
             {
                 ErrorMessage = LocalizationHelper.GetLocalizedString<string>(() => Resources.DocumentUserAddTextErrorSelectSalutation);
                 return;

@@ -78,7 +78,7 @@ namespace Lie.Client.ViewModels
         // A responsible person cannot be moved down to an ordinary role from here.
         if (OriginalEpdRole != EpdRoleType.ResponsiblePerson)
         {
-          result.Add(EpdRoleType.Reader, LocalizationHelper.GetLocalizedString<string>(() => Resources.EpdRoleTypeReadOnly));
+          result.Add(EpdRoleType.ReadOnly, LocalizationHelper.GetLocalizedString<string>(() => Resources.EpdRoleTypeReadOnly));
           result.Add(EpdRoleType.Editor, LocalizationHelper.GetLocalizedString<string>(() => Resources.EpdRoleTypeEditor));
           result.Add(EpdRoleType.Administrator, LocalizationHelper.GetLocalizedString<string>(() => Resources.EpdRoleTypeAdministrator));
         }
@@ -139,7 +139,7 @@ namespace Lie.Client.ViewModels
 
       // SuccessLockingRemoved counts as success too; any other result keeps the dialog open and
       // shows the service's own text.
-      if (result.Result == EpdResultType.Success || result.Result == EpdResultType.SuccessLockingRemoved)
+      if (result.Result == EpdResultType.Succeeded || result.Result == EpdResultType.SuccessLockingRemoved)
       {
         OnCloseOverlayRequested();
         AfterSaveAction?.Invoke();

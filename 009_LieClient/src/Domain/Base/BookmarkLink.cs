@@ -105,11 +105,11 @@ namespace Lie.Client.Domain.Base
         {
             get
             {
-                // Only a document in ValidatingByDiscussion offers the checkbox; add more states
+                // Only a document in InVerification offers the checkbox; add more states
                 // to this set to widen that.
                 HashSet<EpdStatus> validStateValues = new HashSet<EpdStatus>
                                                           {
-                                                              EpdStatus.ValidatingByDiscussion,
+                                                              EpdStatus.InVerification,
                                                           };
 
                 if (validStateValues.Contains(this.Document.Data.Status) == false)
