@@ -151,9 +151,14 @@ namespace Talsara.Wpf
                                 // Cleared before Value is assigned so that reads made from the
                                 // PropertyChanged handlers see the new value instead of null.
                                 loading = false;
+                                if (task.IsFaulted)
+                                {
+                                    OnLoadingFailed(task.Exception.InnerException);
+                                    return;
+                                }
                                 Value = task.Result;
                                 OnLoaded(task.Result);
-                            }, TaskContinuationOptions.NotOnFaulted);
+                            });
                         else
                             loadingFunction.BeginInvoke(CallBack, loadingFunction);
                     }
@@ -167,7 +172,7 @@ namespace Talsara.Wpf
                 // Assigns the field directly, so the setter raises no notification here; the
                 // finally block raises it once loading is cleared.
                 value = ((Func<T>) iar.AsyncState).EndInvoke(iar);
-                OnLoaded(Value);
+                OnLoaded(value);
             }
             catch (Exception e)
             {

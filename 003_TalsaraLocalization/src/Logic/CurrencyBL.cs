@@ -42,8 +42,11 @@ namespace Talsara.Localization.Logic {
             set {
                 // A null assignment is ignored, so the selection can never be cleared back to the
                 // default.
-                if ( value != null )
+                if ( value != null ) {
                     _selectedCurrency = value;
+                    // The culture follows the currency, so it is looked up again on the next read.
+                    _currentCulture = null;
+                }
             }
         }
 
@@ -52,8 +55,8 @@ namespace Talsara.Localization.Logic {
         /// </summary>
         public static CultureInfo CurrentCulture {
             get {
-                // Computed once from the currency selected at first read and then cached; changing
-                // SelectedCurrency later does not change this culture.
+                // Computed from the selected currency at first read and cached until another
+                // currency is selected.
                 if ( _currentCulture == null ) {
                     var regionCode = SelectedCurrency.ISO3166RegionCode;
                     var cultures =

@@ -12,7 +12,7 @@ namespace Talsara.Localization.MarkupExtensions {
         /// </summary>
         public EnumTranslatorBinding()  {
                 LocalizationHelper.LocalizationChanged += 
-			EventHandlerUtils.MakeWeak( HandleLocalizationChanges, 
+			EventHandlerUtils.MakeWeak<Talsara.EventArgs.ObjectEventArgs<System.Globalization.CultureInfo>>( HandleLocalizationChanges, 
 				h => LocalizationHelper.LocalizationChanged -= h );
         }
 

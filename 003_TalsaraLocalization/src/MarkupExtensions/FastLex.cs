@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Markup;
 using Talsara.EventArgs;
 using Talsara.LeakPrevention;
-using Talsara.Localization.Exceptions;
 using Talsara.Wpf.MarkupExtensions;
 
 namespace Talsara.Localization.MarkupExtensions

@@ -10,7 +10,7 @@ namespace Talsara.Localization.MarkupExtensions {
             // The weak subscription keeps the static event from holding the binding alive; the
             // lambda removes the handler.
             LocalizationHelper.LocalizationChanged +=
-                EventHandlerUtils.MakeWeak( HandleLocalizationChanges,
+                EventHandlerUtils.MakeWeak<Talsara.EventArgs.ObjectEventArgs<System.Globalization.CultureInfo>>( HandleLocalizationChanges,
                     h => LocalizationHelper.LocalizationChanged -= h );
         }
 

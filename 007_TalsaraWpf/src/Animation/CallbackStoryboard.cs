@@ -343,7 +343,7 @@ namespace Talsara.Wpf.Animation
         /// <param name="eventArgs">
         /// Argumente.
         /// </param>
-        private void CallbackStoryboard_Completed(object sender, EventArgs eventArgs)
+        private void CallbackStoryboard_Completed(object sender, System.EventArgs eventArgs)
         {
             // Wurde ein CompleteCallback angegeben dann diesen nach
             // Abschluss der Storyboard Animation ausführen.
@@ -371,7 +371,7 @@ namespace Talsara.Wpf.Animation
         /// <param name="eventArgs">
         /// Argumente.
         /// </param>
-        private void InnerStoryboard_Completed(object sender, EventArgs eventArgs)
+        private void InnerStoryboard_Completed(object sender, System.EventArgs eventArgs)
         {
             // Wurde ein CompleteCallback angegeben dann diesen nach
             // Abschluss der Storyboard Animation ausführen.

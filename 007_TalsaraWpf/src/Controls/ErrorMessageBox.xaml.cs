@@ -12,10 +12,12 @@ namespace Talsara.Wpf.Controls
     /// </summary>
     public partial class ErrorMessageBox : Window
     {
-        private ErrorMessageBox()
+        private ErrorMessageBox(List<Exception> exceptions)
         {
             InitializeComponent();
-            // The ListBox binds to Exceptions on this window.
+            // The ListBox binds to Exceptions on this window, which has no change notification,
+            // so they are set before the DataContext.
+            Exceptions = exceptions;
             DataContext = this;
         }
 
@@ -25,9 +27,8 @@ namespace Talsara.Wpf.Controls
             // returns before the dialog opens.
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                var en = new ErrorMessageBox
+                var en = new ErrorMessageBox(exceptions != null ? exceptions.ToList() : null)
                 {
-                    Exceptions = exceptions != null ? exceptions.ToList() : null,
                     Title = caption
                 };
 

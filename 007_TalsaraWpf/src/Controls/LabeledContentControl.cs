@@ -27,6 +27,11 @@ namespace Talsara.Wpf.Controls {
         public static readonly DependencyProperty SpacingProperty = DependencyProperty.Register("Spacing",
             typeof(GridLength), typeof(LabeledContentControl), new PropertyMetadata(new GridLength(10.0)));
 
+        static LabeledContentControl() {
+            // The header layout comes from the default style in Themes/Generic.xaml.
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(LabeledContentControl), new FrameworkPropertyMetadata(typeof(LabeledContentControl)));
+        }
+
         public GridLength Spacing {
             get {
                 return (GridLength)GetValue(SpacingProperty);

@@ -82,6 +82,14 @@ namespace Talsara.Wpf.Controls
     /// </summary>
     public SplitPathButton() { }
 
+    /// <summary>
+    /// Takes the default style from Themes/Generic.xaml.
+    /// </summary>
+    static SplitPathButton()
+    {
+      DefaultStyleKeyProperty.OverrideMetadata(typeof(SplitPathButton), new FrameworkPropertyMetadata(typeof(SplitPathButton)));
+    }
+
     #endregion
 
     #region Public Properties

@@ -47,7 +47,7 @@ namespace Talsara.Wpf.MarkupExtensions
                 link = DependentElements[targetObjectHashCode];
             }
 
-            return link.ProvideValue();
+            return link.ProvideConvertedValue();
         }
     }
 }
