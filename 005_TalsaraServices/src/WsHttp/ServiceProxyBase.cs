@@ -4,7 +4,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
-using Talsara.Services.Exceptions;
 using System.Threading.Tasks;
 
 namespace Talsara.Services.WsHttp {
@@ -420,9 +419,12 @@ namespace Talsara.Services.WsHttp {
         /// <returns><see cref="Task{Tuple{TResult,Exception}}"/></returns>
         private async Task<Tuple<TResult, Exception>> RunAsyncInternal<TResult>(ServiceMethod<TResult> serviceCall, string userName = null, string password = null, bool passCredentialsInHeader = false, Version passVersion = null) {
             // The work runs on the thread pool as in the non-generic overload. A fault thrown by
-            // the generic RunInternal ends up in the task rather than in the tuple.
-            var result = await Task<Tuple<TResult, Exception>>.Factory.StartNew(() => RunInternal(serviceCall, userName, password, passCredentialsInHeader, passVersion));
-            return result;
+            // the generic RunInternal is handed back in the tuple, so callbacks receive it.
+            try {
+                return await Task<Tuple<TResult, Exception>>.Factory.StartNew(() => RunInternal(serviceCall, userName, password, passCredentialsInHeader, passVersion));
+            } catch (Exception ex) {
+                return new Tuple<TResult, Exception>(default(TResult), ex);
+            }
         }
 
         /// <summary>
