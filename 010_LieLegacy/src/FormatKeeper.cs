@@ -131,15 +131,10 @@ namespace Lie.Legacy
                 return;
             }
 
-            // PreferredWidth is set to points first, so the Width call below sees a Points type
-            // and scales that value by the fixed rate again.
-            cell.CellFormat.PreferredWidth =
-                PreferredWidth.FromPoints(
-                    GetTableColumnWidthInPoints(cell.ParentRow, cell.CellFormat.PreferredWidth, options));
-            cell.CellFormat.Width = GetTableColumnWidthInPoints(
-                cell.ParentRow,
-                cell.CellFormat.PreferredWidth,
-                options);
+            // The width is computed once, so it is not scaled by the fixed rate a second time.
+            double width = GetTableColumnWidthInPoints(cell.ParentRow, cell.CellFormat.PreferredWidth, options);
+            cell.CellFormat.PreferredWidth = PreferredWidth.FromPoints(width);
+            cell.CellFormat.Width = width;
             // Forces no wrapping in every cell, whatever the source cell had.
             cell.CellFormat.WrapText = false;
         }

@@ -95,7 +95,7 @@ namespace Lie.Legacy
         /// Bookmarks whose names start with "EPDEdit" or "PCRLCA" mark regions that are highlighted
         /// for editing. The prefix check is case-sensitive.
         /// </summary>
-        public static bool IsEditableBookmark( string bookmarkName )
+        public static bool IsEditableBookmark( this string bookmarkName )
         {
             if( string.IsNullOrWhiteSpace( bookmarkName ) )
             {
@@ -153,6 +153,26 @@ namespace Lie.Legacy
                 // This may change column visibility, so it must run before visibleColumns is
                 // computed.
                 CheckForValidity( data.Lca.TableColumns );
+
+                // The system boundary table "T0" marks each module as declared when one of its
+                // columns (the module, its variants, or A1A3 for A1–A3) is visible.
+                ReplaceSystemBoundaryField( document, data, "A1", LcaColumn.A1, LcaColumn.A1A3 );
+                ReplaceSystemBoundaryField( document, data, "A2", LcaColumn.A2, LcaColumn.A1A3 );
+                ReplaceSystemBoundaryField( document, data, "A3", LcaColumn.A3, LcaColumn.A1A3 );
+                ReplaceSystemBoundaryField( document, data, "A4", LcaColumn.A4 );
+                ReplaceSystemBoundaryField( document, data, "A5", LcaColumn.A5 );
+                ReplaceSystemBoundaryField( document, data, "B1", LcaColumn.B1, LcaColumn.B11, LcaColumn.B12, LcaColumn.B13 );
+                ReplaceSystemBoundaryField( document, data, "B2", LcaColumn.B2, LcaColumn.B21, LcaColumn.B22, LcaColumn.B23 );
+                ReplaceSystemBoundaryField( document, data, "B3", LcaColumn.B3, LcaColumn.B31, LcaColumn.B32, LcaColumn.B33 );
+                ReplaceSystemBoundaryField( document, data, "B4", LcaColumn.B4, LcaColumn.B41, LcaColumn.B42, LcaColumn.B43 );
+                ReplaceSystemBoundaryField( document, data, "B5", LcaColumn.B5, LcaColumn.B51, LcaColumn.B52, LcaColumn.B53 );
+                ReplaceSystemBoundaryField( document, data, "B6", LcaColumn.B6, LcaColumn.B61, LcaColumn.B62, LcaColumn.B63 );
+                ReplaceSystemBoundaryField( document, data, "B7", LcaColumn.B7, LcaColumn.B71, LcaColumn.B72, LcaColumn.B73 );
+                ReplaceSystemBoundaryField( document, data, "C1", LcaColumn.C1 );
+                ReplaceSystemBoundaryField( document, data, "C2", LcaColumn.C2, LcaColumn.C21, LcaColumn.C22, LcaColumn.C23 );
+                ReplaceSystemBoundaryField( document, data, "C3", LcaColumn.C3, LcaColumn.C31, LcaColumn.C32, LcaColumn.C33 );
+                ReplaceSystemBoundaryField( document, data, "C4", LcaColumn.C4, LcaColumn.C41, LcaColumn.C42, LcaColumn.C43 );
+                ReplaceSystemBoundaryField( document, data, "D", LcaColumn.D, LcaColumn.D1, LcaColumn.D2, LcaColumn.D3 );
 
                 int tCounter = 1;
                 foreach( LcaTablePoco table in data.Lca.Tables )
@@ -713,8 +733,7 @@ namespace Lie.Legacy
                 ReplaceImageOrSetPlaceholder( document, "EPDImage_Ersteller_der_Ökobilanz", null );
 
                 owners = 1;
-                // Up to two authors, sorted by name, fill the unsuffixed slot and "_2". The order
-                // here can differ from UpdateDocumentImages, which uses the unsorted first author.
+                // Up to two authors, sorted by name, fill the unsuffixed slot and "_2".
                 for( int ownerCounter = 1; ownerCounter <= 2; ownerCounter++ )
                 {
                     string ownerNumber = owners == 1 ? string.Empty : "_" + owners;
@@ -837,7 +856,8 @@ namespace Lie.Legacy
                     ReplaceHeadlineImage( asposeDocument, pathResolver.Invoke( document.HeadlineImage ) );
                 }
 
-                LegalPersonPoco authorCompany = document.Authors.FirstOrDefault();
+                // The first author by name, as in ReplaceTextProperties.
+                LegalPersonPoco authorCompany = document.Authors.OrderBy( it => it.Name ).FirstOrDefault();
                 if( !string.IsNullOrWhiteSpace( authorCompany?.Logo ) )
                 {
                     ReplaceImageNameLcaLogo( asposeDocument, pathResolver.Invoke( authorCompany.Logo ) );

@@ -119,7 +119,7 @@ namespace Lie.Legacy
                         if (templateContainer.LcaPropertyTableDataRowColumn1 != null) templateContainer.LcaPropertyTableDataRowColumn1.ApplyTableFormat(oBuilder, showBorder, 109.875);
                         // Engineering properties take their label from the localized display text
                         // for the unit, other rows use their own name.
-                        if (it.RowType == Enums.RowType.StandardEngineeringProperty)
+                        if (it.RowType == VeldaZo.Enums.RowType.StandardEngineeringProperty)
                         {
                             oBuilder.Write(container.GetEngineeringPropertyDisplayText(it.EngineeringUnit, lcid) ?? string.Empty);
                         }
@@ -145,9 +145,9 @@ namespace Lie.Legacy
                             // Engineering units are written with superscript and subscript markup,
                             // and nothing is written for an unset unit; other rows write the unit
                             // text as is.
-                            if (it.RowType == Enums.RowType.StandardEngineeringProperty)
+                            if (it.RowType == VeldaZo.Enums.RowType.StandardEngineeringProperty)
                             {
-                                if (it.EngineeringUnit != Enums.EngineeringUnit.Unset)
+                                if (it.EngineeringUnit != VeldaZo.Enums.EngineeringUnit.Unset)
                                 {
                                     AsposeUnitWriter.WriteUnitString(oBuilder, it.Unit ?? string.Empty);
                                 }
