@@ -99,6 +99,26 @@ namespace Lie.Tests.LieLegacy
         }
 
         [Fact]
+        public void UpdateDocumentImagesTakesTheLogoOfTheAuthorWhoseTextFillsTheFirstSlot()
+        {
+            var document = new Document();
+            var shape = new Shape(document, ShapeType.Image) { Name = "EPDImage_Ersteller_der_Ökobilanz", Width = 100, Height = 100 };
+            ((Paragraph)document.GetChildNodes(NodeType.Paragraph, true)[0]).AppendChild(shape);
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            foreach (string name in new[] { "wide.png", "tall.png" })
+            {
+                using (var bitmap = name == "wide.png" ? new Bitmap(20, 10) : new Bitmap(10, 20)) bitmap.Save(Path.Combine(folder, name));
+            }
+
+            var data = new EpdDocumentPoco { Authors = { new LegalPersonPoco { Name = "Zeta", Logo = "wide.png" }, new LegalPersonPoco { Name = "Alpha", Logo = "tall.png" } } };
+            IbuHelper.UpdateDocumentImages(document, data, name => Path.Combine(folder, name));
+
+            Assert.Equal(10, shape.ImageData.ImageSize.WidthPixels);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void RenderLcaDataTableWritesVisibleColumnsValuesAndUnitsAndTheSystemBoundaryTable()
         {
             var document = new Document();
