@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.ServiceModel;
 using System.ServiceModel.Security;
 using System.Xml;
 using System.Xml.Linq;
@@ -44,52 +45,35 @@ namespace EpdServer
     [DataContract(Namespace = "")]
     internal sealed class EpdRecord
     {
-        [DataMember]
-        public int Id;
+        [DataMember] public int Id;
 
         /// <summary>
         /// The user the EPD is with while it is out of its authors' hands (verification, approval).
         /// </summary>
-        [DataMember]
-        public Guid? LockedBy;
+        [DataMember] public Guid? LockedBy;
 
         /// <summary>
         /// Who stored the last change of each part (see EpdDocumentService.Parts).
         /// </summary>
-        [DataMember]
-        public Dictionary<string, Guid> ChangedBy = new Dictionary<string, Guid>();
+        [DataMember] public Dictionary<string, Guid> ChangedBy = new Dictionary<string, Guid>();
     }
 
     [DataContract(Namespace = "")]
     internal sealed class AttachmentRecord
     {
-        [DataMember]
-        public EpdAttachmentListEntryPoco Entry;
-
-        [DataMember]
-        public Guid OwnerId;
+        [DataMember] public EpdAttachmentListEntryPoco Entry;
+        [DataMember] public Guid OwnerId;
     }
 
     [DataContract(Namespace = "")]
     internal sealed class State
     {
-        [DataMember]
-        public int LastId;
-
-        [DataMember]
-        public List<EpdRecord> Epds = new List<EpdRecord>();
-
-        [DataMember]
-        public List<EpdAuthorisationListEntryPoco> Authorisations = new List<EpdAuthorisationListEntryPoco>();
-
-        [DataMember]
-        public List<AttachmentRecord> Attachments = new List<AttachmentRecord>();
-
-        [DataMember]
-        public List<LegalPersonPoco> Contacts = new List<LegalPersonPoco>();
-
-        [DataMember]
-        public List<ContactModificationRequestPoco> Requests = new List<ContactModificationRequestPoco>();
+        [DataMember] public int LastId;
+        [DataMember] public List<EpdRecord> Epds = new List<EpdRecord>();
+        [DataMember] public List<EpdAuthorisationListEntryPoco> Authorisations = new List<EpdAuthorisationListEntryPoco>();
+        [DataMember] public List<AttachmentRecord> Attachments = new List<AttachmentRecord>();
+        [DataMember] public List<LegalPersonPoco> Contacts = new List<LegalPersonPoco>();
+        [DataMember] public List<ContactModificationRequestPoco> Requests = new List<ContactModificationRequestPoco>();
     }
 
     /// <summary>
@@ -99,16 +83,17 @@ namespace EpdServer
     {
         public static readonly object Sync = new object();
         private static readonly Dictionary<int, EpdDocumentPoco> documents = new Dictionary<int, EpdDocumentPoco>();
-        private static List<User> users;
+
+        /// <summary>
+        /// Run by every call (Mono's dispatcher runs no parameter inspectors).
+        /// </summary>
+        public static ClientVersionInspectorAttribute ClientVersionCheck { get; set; }
 
         public static string Folder { get; private set; }
 
         public static State State { get; private set; }
 
-        public static IEnumerable<User> Users
-        {
-            get { return users; }
-        }
+        public static List<User> Users { get; private set; }
 
         private static DataContractSerializer Serializer
         {
@@ -118,7 +103,7 @@ namespace EpdServer
         public static void Open(string folder, string usersFile)
         {
             Folder = folder;
-            users = XDocument.Load(usersFile).Root.Elements("User").Select(e => new User
+            Users = XDocument.Load(usersFile).Root.Elements("User").Select(e => new User
             {
                 Id = Guid.Parse((string)e.Attribute("Id")),
                 Name = (string)e.Attribute("Name"),
@@ -170,11 +155,13 @@ namespace EpdServer
 
         /// <summary>
         /// The user named in the "user"/"pwd" headers of the call, or null when they name nobody.
+        /// A client older than MinimalClientVersion gets InvalidClientVersionException.
         /// </summary>
         public static User FindUser()
         {
+            ClientVersionCheck.BeforeCall(OperationContext.Current.IncomingMessageHeaders.Action, null);
             OperationContextCredentials credentials = OperationContextExtensions.ReadCredentialsFromHeader();
-            return users.FirstOrDefault(u => string.Equals(u.Name, credentials.UserName, StringComparison.OrdinalIgnoreCase) && u.Password == credentials.Password);
+            return Users.FirstOrDefault(u => string.Equals(u.Name, credentials.UserName, StringComparison.OrdinalIgnoreCase) && u.Password == credentials.Password);
         }
 
         public static User Authenticate()
@@ -270,10 +257,7 @@ namespace EpdServer
         /// </summary>
         public static void ChangeDocument(int epdId, Action<EpdDocumentPoco> change)
         {
-            byte[] package = Package(epdId);
-            EpdDocumentPoco document = EpdPackage.ReadDocument(package);
-            change(document);
-            StorePackage(epdId, EpdPackage.Write(package, document));
+            StorePackage(epdId, EpdPackage.Change(Package(epdId), change));
         }
     }
 }

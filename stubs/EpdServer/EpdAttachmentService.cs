@@ -35,7 +35,12 @@ namespace EpdServer
             User user = Data.Authenticate();
             lock (Data.Sync)
             {
-                Data.OpenDocument(user, Find(id).Entry.Epd2LanguageId);
+                AttachmentRecord attachment = Data.State.Attachments.FirstOrDefault(a => a.Entry.Id == id);
+                if (attachment == null)
+                {
+                    throw new FileNotFoundException(string.Format("There is no attachment {0}.", id));
+                }
+                Data.OpenDocument(user, attachment.Entry.Epd2LanguageId);
                 return File.ReadAllBytes(Data.FilePath("attachments", id));
             }
         }
@@ -95,16 +100,6 @@ namespace EpdServer
                 Data.Save();
                 return EpdResultType.Succeeded;
             }
-        }
-
-        private static AttachmentRecord Find(Guid id)
-        {
-            AttachmentRecord attachment = Data.State.Attachments.FirstOrDefault(a => a.Entry.Id == id);
-            if (attachment == null)
-            {
-                throw new FileNotFoundException(string.Format("There is no attachment {0}.", id));
-            }
-            return attachment;
         }
 
         private static bool MayChange(User user, AttachmentRecord attachment)

@@ -10,6 +10,7 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
+using Lie.Legacy;
 using VeldaZo;
 using VeldaZo.Enums;
 using VeldaZo.Interfaces.Services;
@@ -39,10 +40,10 @@ namespace EpdServer
         public EpdStoreResult StoreEpd(byte[] epdFile)
         {
             User user = Data.Authenticate();
-            EpdDocumentPoco local;
+            EpdDocumentContainer container;
             try
             {
-                local = EpdPackage.ReadDocument(epdFile);
+                container = EpdDocumentContainer.FromBytes(epdFile);
             }
             catch (Exception e)
             {
@@ -50,60 +51,66 @@ namespace EpdServer
             }
             lock (Data.Sync)
             {
-                if (local == null || Data.State.Epds.All(e => e.Id != local.Epd2LanguageId))
-                {
-                    return Result(EpdResultType.InvalidData, "The EPD file holds no EPD stored on the server.");
-                }
-                EpdRecord record = Data.Record(local.Epd2LanguageId);
-                EpdDocumentPoco server = Data.OpenDocument(user, record.Id);
-                if (!Data.CanEdit(user, server))
-                {
-                    return Result(EpdResultType.UserNotAuthorized, "You may not change this EPD.");
-                }
-                if (record.LockedBy.HasValue && record.LockedBy != user.Id)
-                {
-                    return Result(EpdResultType.LockedByAnotherUser, "The EPD is locked by another user.");
-                }
-
-                Dictionary<string, object> localParts = Parts(local), serverParts = Parts(server);
-                var changed = new List<string>();
-                var conflicts = new List<string>();
-                foreach (string key in localParts.Keys.Union(serverParts.Keys))
-                {
-                    object localPart = localParts.ContainsKey(key) ? localParts[key] : null;
-                    object serverPart = serverParts.ContainsKey(key) ? serverParts[key] : null;
-                    if (Content(localPart) == Content(serverPart))
-                    {
-                        continue;
-                    }
-                    Guid changedBy;
-                    bool byOther = record.ChangedBy.TryGetValue(key, out changedBy) && changedBy != user.Id;
-                    (serverPart != null && byOther && Date(localPart) < Date(serverPart) ? conflicts : changed).Add(key);
-                }
-                local.Status = server.Status;
-                local.Inspector = server.Inspector;
-                if (conflicts.Any())
-                {
-                    return Result(EpdResultType.Conflicted, "Changed on the server meanwhile: " + string.Join(", ", conflicts));
-                }
-                if (!changed.Any() && !ConflictVerificator.HasConflictsNonRecursive(local, server))
-                {
-                    return Result(EpdResultType.NoChanges, "The EPD on the server is up to date.");
-                }
-
-                DateTime now = DateTime.Now;
-                foreach (string key in changed)
-                {
-                    record.ChangedBy[key] = user.Id;
-                    if (localParts.ContainsKey(key))
-                    {
-                        SetDate(localParts[key], now);
-                    }
-                }
-                Data.StorePackage(record.Id, EpdPackage.Write(epdFile, local));
-                Data.Save();
-                return Result(EpdResultType.Succeeded, changed.Any() ? "Stored: " + string.Join(", ", changed) : "Stored.");
+                return EpdPackage.Use(container, c => Store(user, c));
             }
+        }
+
+        private static EpdStoreResult Store(User user, EpdDocumentContainer container)
+        {
+            EpdDocumentPoco local = container.Document;
+            if (local == null || Data.State.Epds.All(e => e.Id != local.Epd2LanguageId))
+            {
+                return Result(EpdResultType.InvalidData, "The EPD file holds no EPD stored on the server.");
+            }
+            EpdRecord record = Data.Record(local.Epd2LanguageId);
+            EpdDocumentPoco server = Data.OpenDocument(user, record.Id);
+            if (!Data.CanEdit(user, server))
+            {
+                return Result(EpdResultType.UserNotAuthorized, "You may not change this EPD.");
+            }
+            if (record.LockedBy.HasValue && record.LockedBy != user.Id)
+            {
+                return Result(EpdResultType.LockedByAnotherUser, "The EPD is locked by another user.");
+            }
+
+            Dictionary<string, object> localParts = Parts(local), serverParts = Parts(server);
+            var changed = new List<string>();
+            var conflicts = new List<string>();
+            foreach (string key in localParts.Keys.Union(serverParts.Keys))
+            {
+                object localPart = localParts.ContainsKey(key) ? localParts[key] : null;
+                object serverPart = serverParts.ContainsKey(key) ? serverParts[key] : null;
+                if (Content(localPart) == Content(serverPart))
+                {
+                    continue;
+                }
+                Guid changedBy;
+                bool byOther = record.ChangedBy.TryGetValue(key, out changedBy) && changedBy != user.Id;
+                (serverPart != null && byOther && Date(localPart) < Date(serverPart) ? conflicts : changed).Add(key);
+            }
+            local.Status = server.Status;
+            local.Inspector = server.Inspector;
+            if (conflicts.Any())
+            {
+                return Result(EpdResultType.Conflicted, "Changed on the server meanwhile: " + string.Join(", ", conflicts));
+            }
+            if (!changed.Any() && !ConflictVerificator.HasConflictsNonRecursive(local, server))
+            {
+                return Result(EpdResultType.NoChanges, "The EPD on the server is up to date.");
+            }
+
+            DateTime now = DateTime.Now;
+            foreach (string key in changed)
+            {
+                record.ChangedBy[key] = user.Id;
+                if (localParts.ContainsKey(key))
+                {
+                    SetDate(localParts[key], now);
+                }
+            }
+            Data.StorePackage(record.Id, container.ToBytes());
+            Data.Save();
+            return Result(EpdResultType.Succeeded, changed.Any() ? "Stored: " + string.Join(", ", changed) : "Stored.");
         }
 
         /// <summary>

@@ -28,6 +28,7 @@ namespace EpdServer
             }
             string baseFolder = AppDomain.CurrentDomain.BaseDirectory;
             Data.Open(Path.Combine(baseFolder, Setting("DataFolder", "Data")), Path.Combine(baseFolder, "users.xml"));
+            Data.ClientVersionCheck = new ClientVersionInspectorAttribute { MinimalClientVersion = Setting("MinimalClientVersion", "1.0.0.0") };
 
             ServiceHost[] hosts =
             {
@@ -38,19 +39,10 @@ namespace EpdServer
                 Host(typeof(EpdAttachmentService), typeof(IEpdAttachmentService), serverUrl),
                 Host(typeof(EpdContactService), typeof(IEpdContactService), serverUrl),
             };
+            // Every change is saved at once, so Ctrl+C (ending the process) loses nothing.
             Console.WriteLine("EPD server stand-in: services at {0}Services/, data in {1}. Ctrl+C stops it.", serverUrl, Data.Folder);
-
-            var stop = new ManualResetEvent(false);
-            Console.CancelKeyPress += (sender, e) =>
-            {
-                e.Cancel = true;
-                stop.Set();
-            };
-            stop.WaitOne();
-            foreach (ServiceHost host in hosts)
-            {
-                host.Close();
-            }
+            Thread.Sleep(Timeout.Infinite);
+            GC.KeepAlive(hosts);
         }
 
         private static string Setting(string name, string defaultValue)
@@ -70,12 +62,7 @@ namespace EpdServer
                 ReaderQuotas = XmlDictionaryReaderQuotas.Max,
             };
             var host = new ServiceHost(service);
-            ServiceEndpoint endpoint = host.AddServiceEndpoint(contract, binding, new Uri(string.Format("{0}Services/{1}.svc", serverUrl, contract.Name.Substring(1))));
-            string minimalClientVersion = Setting("MinimalClientVersion", "1.0.0.0");
-            foreach (OperationDescription operation in endpoint.Contract.Operations)
-            {
-                operation.Behaviors.Add(new ClientVersionInspectorAttribute { MinimalClientVersion = minimalClientVersion });
-            }
+            host.AddServiceEndpoint(contract, binding, new Uri(string.Format("{0}Services/{1}.svc", serverUrl, contract.Name.Substring(1))));
             host.Description.Behaviors.Add(new FaultBehavior());
             host.Open();
             return host;

@@ -43,9 +43,9 @@ namespace EpdServer
                 PcrDate = new DateTime(2023, 11, 1), MasterDocumentDate = new DateTime(2024, 1, 15),
                 Owners = { owner }, Authors = { author }, Lca = Lca(now),
             };
-            foreach (string name in new[] { "ProductDescription", "Application", "TechnicalData" })
+            foreach (string name in new[] { "EPDEdit_ProductDescription", "EPDEdit_Application", "EPDEdit_TechnicalData" })
             {
-                document.Bookmarks.Add(new TextBookmarkPoco { Name = name, Type = BookmarkType.Text, LastChangedDate = now, Text = "<p>" + name + " of the wood fibre insulation board.</p>" });
+                document.Bookmarks.Add(new TextBookmarkPoco { Name = name, Type = BookmarkType.Text, LastChangedDate = now, Text = "<p>" + name.Substring(8) + " of the wood fibre insulation board.</p>" });
             }
 
             state.Epds.Add(new EpdRecord { Id = document.Epd2LanguageId });
