@@ -9,6 +9,7 @@ using VeldaZo;
 using VeldaZo.Enums;
 using VeldaZo.Interfaces.Services;
 using VeldaZo.Objects;
+using VeldaZo.Tools;
 
 namespace EpdServer
 {
@@ -24,7 +25,7 @@ namespace EpdServer
                 bool manages = Data.CanManageUsers(user, iEpd2LanguageId);
                 return Data.State.Authorisations.Where(a => a.Epd2LanguageId == iEpd2LanguageId).Select(a =>
                 {
-                    EpdAuthorisationListEntryPoco entry = Copy(a, a.EpdRole);
+                    EpdAuthorisationListEntryPoco entry = a.DeepCopy();
                     entry.CanEdit = entry.CanDelete = manages && a.EpdRole != EpdRoleType.ResponsiblePerson;
                     return entry;
                 }).ToList();
@@ -51,7 +52,8 @@ namespace EpdServer
                 {
                     return null;
                 }
-                EpdAuthorisationListEntryPoco entry = Copy(invited, Data.RoleOf(iEpd2LanguageId, invited.UserId));
+                EpdAuthorisationListEntryPoco entry = invited.DeepCopy();
+                entry.EpdRole = Data.RoleOf(iEpd2LanguageId, invited.UserId);
                 entry.Id = 0;
                 entry.Epd2LanguageId = iEpd2LanguageId;
                 return entry;
@@ -71,8 +73,9 @@ namespace EpdServer
                     return AddAuthorisationResultType.UserAlreadyAssigned;
                 }
 
-                EpdAuthorisationListEntryPoco entry = Copy(authorisationPoco, authorisationPoco.EpdRole);
+                EpdAuthorisationListEntryPoco entry = authorisationPoco;
                 entry.Id = Data.NextId();
+                entry.CanEdit = entry.CanDelete = entry.IsRequested = false;
                 User known = Data.Users.FirstOrDefault(u => u.Id == entry.UserId || string.Equals(u.Email, entry.Email, StringComparison.OrdinalIgnoreCase));
                 // Someone the server doesn't know is invited (the real server mails an invitation).
                 entry.IsInvited = known == null;
@@ -138,15 +141,6 @@ namespace EpdServer
                 Data.Save();
                 return EpdResultType.Succeeded;
             }
-        }
-
-        private static EpdAuthorisationListEntryPoco Copy(EpdAuthorisationListEntryPoco entry, EpdRoleType role)
-        {
-            return new EpdAuthorisationListEntryPoco
-            {
-                Id = entry.Id, Epd2LanguageId = entry.Epd2LanguageId, UserId = entry.UserId, Email = entry.Email, FirstName = entry.FirstName, LastName = entry.LastName,
-                LanguageCode = entry.LanguageCode, Gender = entry.Gender, EpdRole = role, IsInvited = entry.IsInvited, IsRequested = entry.IsRequested,
-            };
         }
     }
 }
