@@ -19,7 +19,6 @@ using Talsara;
 using Talsara.Animations;
 using Talsara.Animations.Core;
 using Talsara.Localization;
-using Talsara.Localization.Wpf;
 using Talsara.Logging.Extensions;
 using Talsara.Tools;
 using Talsara.Update;

@@ -17,7 +17,7 @@ using Talsara.UI;
 using Talsara.UI.Events;
 using Talsara.Update;
 using Talsara.Wpf.Extensions;
-using Lie.Client.Annotations;
+using JetBrains.Annotations;
 using Lie.Client.ViewModels;
 using MahApps.Metro.Controls.Dialogs;
 using Shared.Logging;

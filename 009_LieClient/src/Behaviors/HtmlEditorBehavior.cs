@@ -190,7 +190,7 @@ namespace Lie.Client.Behaviors
 
             // Also requires the editor to be enabled, so a read-only editor disables both insert
             // commands.
-            return canCopy && (bool)editor.GetValue(IsEnabledProperty);
+            return canCopy && (bool)editor.GetValue(UIElement.IsEnabledProperty);
         }
 
         private static Uri GetImageUriFromClipboard()

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
-using Lie.Client.Annotations;
+using JetBrains.Annotations;
 using Lie.Client.Behaviors;
 using Lie.Client.Tools;
 using SpiceLogic.WpfHtmlEditor;

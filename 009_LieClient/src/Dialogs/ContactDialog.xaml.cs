@@ -1,9 +1,6 @@
-using IBU.LIE.Domain.Kernel;
 using Lie.Client.Domain.Base;
 using System.Windows.Controls;
 using Lie.Client.Dialogs.Editors;
-using Lie.Client.Domain.Client;
-using Lie.Client.Legacy.Texts;
 
 namespace Lie.Client.Dialogs
 {

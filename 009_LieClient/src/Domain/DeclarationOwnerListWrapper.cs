@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Talsara.Attributes;
-using Talsara.Controls;
 using Talsara.EventArgs;
 using Talsara.Extensions;
 using Talsara.Localization;
@@ -118,7 +117,7 @@ namespace Lie.Client.Domain
             AddNewOwnerCommand  = new RelayCommand(async () =>
             {
                 // A fresh Guid is passed because the contact being created has no Id yet.
-                var dialog = new ContactEditorDialog(contactInfo: null, documentLanguageId: Document.Data.Epd2LanguageId, userId: null, newCollaboratorId: Guid.NewGuid());
+                var dialog = new ContactEditorDialog(data: null, epdId: Document.Data.Epd2LanguageId, authorId: null, lcaOwnerId: Guid.NewGuid());
                 await DialogManager.ShowMetroDialogAsync(MainWindow.Instance, dialog);
             }, ()=> Enabled && Document != null && MainViewModel.Instance.IsLoggedIn );
 
@@ -133,7 +132,7 @@ namespace Lie.Client.Domain
                 // The dialog edits a deep copy, so cancelling it leaves the listed owner
                 // unchanged.
                 var selectedContactInfo = ownerViemodel.Data.DeepCopy();
-                var dialog = new ContactEditorDialog(contactInfo: selectedContactInfo, documentLanguageId: Document.Data.Epd2LanguageId, userId: null, newCollaboratorId: selectedContactInfo.Id);
+                var dialog = new ContactEditorDialog(data: selectedContactInfo, epdId: Document.Data.Epd2LanguageId, authorId: null, lcaOwnerId: selectedContactInfo.Id);
                 await DialogManager.ShowMetroDialogAsync(MainWindow.Instance, dialog);
             } , ()=> Enabled && SelectedOwner != null && MainViewModel.Instance.IsLoggedIn );
 
@@ -237,7 +236,7 @@ namespace Lie.Client.Domain
                                 {
                                     // Only attached when a document exists, which matches the
                                     // Document null checks in Dispose and RemoveOwner.
-                                    WeakEventManager<DeclarationOwnerWrapper, EventArgs>.AddHandler(item,nameof(Contribution.DocumentUpdateRequired),Document.OnDocumentUpdateRequired);
+                                    WeakEventManager<DeclarationOwnerWrapper, EventArgs>.AddHandler(item,nameof(DeclarationOwnerWrapper.DocumentUpdateRequired),Document.OnDocumentUpdateRequired);
                                 }
                             }
                         }
@@ -411,7 +410,7 @@ namespace Lie.Client.Domain
                     WeakEventManager<DeclarationOwnerWrapper, ObjectEventArgs<bool>>.RemoveHandler(item, nameof(DeclarationOwnerWrapper.FirstDeclarationOwnerChanged), OnFirstDeclarationOwnerChanged);
                     if (Document != null)
                     {
-                        WeakEventManager<DeclarationOwnerWrapper,EventArgs>.RemoveHandler(item,nameof(Contribution.DocumentUpdateRequired),Document.OnDocumentUpdateRequired);
+                        WeakEventManager<DeclarationOwnerWrapper,EventArgs>.RemoveHandler(item,nameof(DeclarationOwnerWrapper.DocumentUpdateRequired),Document.OnDocumentUpdateRequired);
                     }
                 }
                 owners = null;
@@ -475,7 +474,7 @@ namespace Lie.Client.Domain
                 return;
             }
 
-            WeakEventManager<DeclarationOwnerWrapper, EventArgs>.RemoveHandler(owner, nameof(Contribution.DocumentUpdateRequired), Document.OnDocumentUpdateRequired);
+            WeakEventManager<DeclarationOwnerWrapper, EventArgs>.RemoveHandler(owner, nameof(DeclarationOwnerWrapper.DocumentUpdateRequired), Document.OnDocumentUpdateRequired);
             Document.RefreshRenderedDocumentAsync();
         }
 

@@ -105,7 +105,7 @@ namespace Lie.Client.Domain
             {
                 // The new contact only gets a fresh id and the document language here; nothing is
                 // added to this list by this command.
-                var dialog = new ContactEditorDialog(language: Document.Data.Epd2LanguageId, id: Guid.NewGuid());
+                var dialog = new ContactEditorDialog(data: null, epdId: Document.Data.Epd2LanguageId, authorId: Guid.NewGuid(), lcaOwnerId: null);
                 await MainWindow.Instance.ShowMetroDialogAsync(dialog);
             }, () => Document != null && Enabled && MainViewModel.Instance.IsLoggedIn);
 
@@ -116,7 +116,7 @@ namespace Lie.Client.Domain
                 // The dialog edits a deep copy, so cancelling leaves the selected author
                 // untouched.
                 var author = FlexibleSerializer.DeepCopy(selectedAuthor.Data);
-                var dialog = new ContactEditorDialog(author, Document.Data.Epd2LanguageId, author.Id);
+                var dialog = new ContactEditorDialog(author, Document.Data.Epd2LanguageId, author.Id, null);
                 await MainWindow.Instance.ShowMetroDialogAsync(dialog);
             }, () => Enabled && SelectedAuthor != null && MainViewModel.Instance.IsLoggedIn);
         }

@@ -17,7 +17,7 @@ using Talsara.UI.Commands;
 using VeldaZo;
 using VeldaZo.Enums;
 
-using Lie.Client.Annotations;
+using JetBrains.Annotations;
 using Lie.Client.Domain.Base;
 using Lie.Client.Properties;
 using Lie.Client.Tools;

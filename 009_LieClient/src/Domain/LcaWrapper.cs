@@ -7,8 +7,6 @@ using System.Windows.Input;
 using Talsara;
 using Talsara.EventArgs;
 using Talsara.Localization;
-using Talsara.ModelLib.Interfaces;
-using Talsara.ModelLib.Interfaces.Extensions;
 using Talsara.Serialization;
 using Talsara.UI.Commands;
 using VeldaZo;

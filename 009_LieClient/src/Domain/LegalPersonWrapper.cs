@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Talsara.Localization;
-using Talsara.ModelLib.Interfaces;
-using Talsara.ModelLib.Interfaces.Extensions;
 using Talsara.UI.Commands;
 using VeldaZo;
 using VeldaZo.Enums;

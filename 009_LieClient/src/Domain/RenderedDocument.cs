@@ -16,6 +16,7 @@ namespace Lie.Client.Domain
     using Base;
     using Talsara.Extensions;
     using Talsara.UI;
+    using Lie.Client.Annotation;
     using Lie.Client.Tools;
     using Lie.Legacy;
     using Lie.Legacy.Extensions;

@@ -3,7 +3,7 @@ namespace Lie.Client.Tools
   using System;
   using System.Collections.Generic;
   using System.Linq;
-  using Annotations;
+  using JetBrains.Annotations;
   using Aspose.Words;
   using Domain;
   using Domain.Base;

@@ -1,4 +1,3 @@
-using Talsara.Wpf.ViewModels;
 
 namespace Lie.Client.Tools
 {

@@ -1,7 +1,6 @@
 using Talsara.Localization;
 using Talsara.UI;
 using Talsara.UI.Commands;
-using Talsara.UI.Validation;
 using VeldaZo;
 using VeldaZo.Enums;
 using System;

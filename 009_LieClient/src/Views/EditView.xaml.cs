@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using Talsara.Extensions;
-using Lie.Client.Utility;
 using Lie.Client.ViewModels;
 
 namespace Lie.Client.Views {

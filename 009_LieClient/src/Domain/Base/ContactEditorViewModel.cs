@@ -6,7 +6,6 @@ using VeldaZo;
 using Lie.Client.Tools;
 
 using Talsara.EventArgs;
-using Talsara.Localization.Wpf;
 using Talsara.UI;
 
 namespace Lie.Client.Domain.Base

@@ -1,5 +1,4 @@
 using Talsara.Validation;
-using Lie.Client.Legacy.Commands;
 
 namespace Lie.Client.Domain.Base
 {

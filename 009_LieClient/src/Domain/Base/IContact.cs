@@ -1,5 +1,3 @@
-using Talsara.NET;
-using Lie.Client.Legacy.Texts;
 using System;
 
 namespace Lie.Client.Domain.Base

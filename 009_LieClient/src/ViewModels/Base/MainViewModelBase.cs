@@ -7,7 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Talsara.Localization;
-using Talsara.Properties;
+using Lie.Client.Properties;
 using Talsara.Starter.Wpf.Dialogs;
 using Talsara.Starter.Wpf.ViewModels.Base;
 using Talsara.UI;

@@ -17,7 +17,7 @@ namespace Talsara.Starter.Wpf.ViewModels.Base
         /// <summary>
         /// Diese Variable beinhaltet den EventHandler <see cref="ViewModelLoaded"/>.
         /// </summary>
-        private EventHandler<EventArgs> viewModelLoaded;
+        private EventHandler<System.EventArgs> viewModelLoaded;
 
         #endregion
 
@@ -44,7 +44,7 @@ namespace Talsara.Starter.Wpf.ViewModels.Base
         /// <summary>
         /// Tritt ein, wenn das ViewModel fertig geladen wurde. Ein Handler wird nur einmal registriert.
         /// </summary>
-        public event EventHandler<EventArgs> ViewModelLoaded
+        public event EventHandler<System.EventArgs> ViewModelLoaded
         {
             add
             {
@@ -99,7 +99,7 @@ namespace Talsara.Starter.Wpf.ViewModels.Base
 
             if (viewModelLoaded != null)
             {
-                viewModelLoaded(this, EventArgs.Empty);
+                viewModelLoaded(this, System.EventArgs.Empty);
             }
         }
 
