@@ -22,7 +22,7 @@ namespace Lie.Tests.TalsaraTests
         public void DataObjectReportsLiteralAndLocalizedErrorsThroughIDataErrorInfo()
         {
             // No entry assembly under the test host: the resources come from this assembly.
-            LocalizationHelper.AssemblyName = typeof(ValidationTests).Assembly.GetName().Name;
+            Lie.Tests.LieClient.ClientTestData.UseResourcesOf(typeof(ValidationTests).Assembly.GetName().Name, null);
             IDataErrorInfo person = new Person();
 
             Assert.Equal("Name fehlt", person["Name"]);

@@ -106,7 +106,7 @@ namespace Lie.Client.Domain
                 }
                 catch (Exception ex)
                 {
-                    ClientEventSource.Log.OnAddNewDocumentAuthorFailed(ex);
+                    ClientEventSource.Log.OnAddNewDocumentOwnerFailed(ex);
                 }
                 finally
                 {

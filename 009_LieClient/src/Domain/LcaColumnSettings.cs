@@ -1014,14 +1014,15 @@ namespace Lie.Client.Domain
                         // The import changes the record's definitions behind the wrappers. Each
                         // visibility is copied back through its wrapper, and "Is{Name}Enabled" is
                         // raised, for example "IsB21Enabled" for column B21. A1A3 maps to
-                        // "IsA1A3Enabled", which is not a property here, so IsA13Together is not
-                        // refreshed.
+                        // "IsA1A3Enabled", which is not a property here, so IsA13Together is
+                        // raised after the loop.
                         string colName = col.Name;
                         bool isVisible = col.IsVisible;
                         SetColumnVisibility(colName, isVisible);
                         string propName = string.Format("Is{0}Enabled", colName);
                         OnPropertyChanged(propName);
                     }
+                    OnPropertyChanged(() => IsA13Together);
                 });
         }
 

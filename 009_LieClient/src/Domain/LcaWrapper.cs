@@ -72,8 +72,8 @@ namespace Lie.Client.Domain
 		public LcaWrapper ConflictedDataAsViewModel
 		{
 			// A new wrapper is built on every read, so each access subscribes another handler to
-			// the localization event; with no conflict it wraps null.
-			get { return new LcaWrapper(this.ConflictedData, isServerVersion: true); }
+			// the localization event; with no conflict there is none.
+			get { return this.ConflictedData == null ? null : new LcaWrapper(this.ConflictedData, isServerVersion: true); }
 		}
 
 		public bool IsConflicted { get; set; }

@@ -578,7 +578,7 @@ namespace Lie.Client.Domain
                     return;
                 }
 
-                var path = Path.Combine(folder, k + ".png");
+                var path = Path.Combine(folder, k + "_hitmap.png");
 
                 this.document.Save(path, new ImageSaveOptions(SaveFormat.Png) { PageCount = 1, PageIndex = k, Resolution = HIT_MAP_RESOLUTION });
                 // Relies on Refresh having added an entry for every page index first.

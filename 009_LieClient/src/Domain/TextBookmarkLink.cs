@@ -229,7 +229,8 @@ namespace Lie.Client.Domain
         {
             try
             {
-                var processedHtml = Talsara.Tools.HtmlHelper.CleanOfScripts(value);
+                // Blank text gives null here; it is kept empty so the bookmark is cleared.
+                var processedHtml = Talsara.Tools.HtmlHelper.CleanOfScripts(value) ?? string.Empty;
                 
                 processedHtml = RemoveFileUriFormat(processedHtml);
 
@@ -294,7 +295,11 @@ namespace Lie.Client.Domain
                 this.nextContent = null;
                 _nextThreadWaiting = false;
 
-                ReplaceBookmarkContentWithHtml(value);
+                // Null means an earlier waiter has already written the latest text.
+                if (value != null)
+                {
+                    ReplaceBookmarkContentWithHtml(value);
+                }
                 
                 // The lock is held across the whole Aspose update, so document changes from all
                 // links are serialized.

@@ -87,9 +87,15 @@ namespace Lie.Client.Tools
       {
         var excelSheetRow = oSheet.GetRow(i).Cells;
 
-        for (var j = startColumn; j < excelSheetRow.Count; j++)
+        for (var j = 0; j < excelSheetRow.Count; j++)
         {
           var oCell = excelSheetRow[j];
+          // Cells holds only the cells present in the row, so column A is skipped by its index:
+          // with column A empty the flag column comes first.
+          if (oCell.ColumnIndex < startColumn)
+          {
+            continue;
+          }
           var cellValue = oCell.ToString();
           double? doubleValueNullable = null;
           // Only data columns (index 2 and up) take the numeric path. A numeric cell in the flag
