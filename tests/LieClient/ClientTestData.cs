@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
+using System.Resources;
 using Talsara.Localization;
 using VeldaZo;
 using VeldaZo.Enums;
@@ -52,16 +53,22 @@ namespace Lie.Tests.LieClient
         /// </summary>
         public static void UseResourcesOf(string assemblyName, string dictionaryName)
         {
-            var managers = (IDictionary)typeof(LocalizationHelper).GetField("_managers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            managers.Clear();
+            Managers.Clear();
             LocalizationHelper.AssemblyName = assemblyName;
             LocalizationHelper.DictionaryName = dictionaryName;
         }
 
+        /// <summary>
+        /// Under Mono the helper cannot list Lie.Client's types (most need PresentationFramework),
+        /// so its resource manager is put into the cache directly.
+        /// </summary>
         public static void UseClientResources()
         {
             UseResourcesOf("Lie.Client", "Lie.Client.Resources");
+            Managers["DEFAULT_ASSEMBLY"] = new ResourceManager("Lie.Client.Resources", typeof(Lie.Client.Domain.LcaWrapper).Assembly);
             LocalizationHelper.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
         }
+
+        private static IDictionary Managers => (IDictionary)typeof(LocalizationHelper).GetField("_managers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
     }
 }

@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Threading;
+using Lie.Client.ViewModels;
+using Xunit;
+
+namespace Lie.Tests.LieClient
+{
+    /// <summary>
+    /// The services cannot be reached under Mono (its WSHttpBinding cannot be built), so a message
+    /// other than the validation one would show that the service was called.
+    /// </summary>
+    [Collection("LocalizationHelper")]
+    public class DialogViewModelTests
+    {
+        [Fact]
+        public void TheAttachmentDialogAsksForAFileAndThenADescriptionBeforeUploading()
+        {
+            ClientTestData.UseClientResources();
+            var dialog = new DocumentAttachmentAddViewModel { Epd2LanguageId = 3 };
+
+            dialog.OkCommand.Execute(null);
+            AssertBecomes("Please select a file.", () => dialog.Message);
+
+            var file = Path.GetTempFileName();
+            try
+            {
+                dialog.FullPath = file;
+                dialog.OkCommand.Execute(null);
+                AssertBecomes("Please enter a description.", () => dialog.Message);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void TheUserDialogChecksTheAddressBeforeSearchingAndWantsASearchBeforeAdding()
+        {
+            ClientTestData.UseClientResources();
+            var dialog = new DocumentUserAddViewModel { Email = "info at velda" };
+
+            dialog.SearchUserCommand.Execute(null);
+            Assert.Equal("Please enter a valid e-mail address.", dialog.ErrorMessage);
+
+            dialog.OkCommand.Execute(null);
+            AssertBecomes("Please search for the e-mail address first.", () => dialog.ErrorMessage);
+        }
+
+        private static void AssertBecomes(string expected, Func<string> actual)
+        {
+            SpinWait.SpinUntil(() => actual() == expected, TimeSpan.FromSeconds(10));
+            Assert.Equal(expected, actual());
+        }
+    }
+}

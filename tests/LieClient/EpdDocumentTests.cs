@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using Aspose.Words;
+using Lie.Client.Domain;
+using Lie.Legacy;
+using VeldaZo;
+using VeldaZo.Tools;
+using Xunit;
+
+namespace Lie.Tests.LieClient
+{
+    [Collection("LocalizationHelper")]
+    public class EpdDocumentTests
+    {
+        [Fact]
+        public void AChangedPartMarksTheDocumentDirtyAndRendersItAndSavingKeepsTheChange()
+        {
+            ClientTestData.UseClientResources();
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var data = new EpdDocumentPoco { ProductName = "Brick", Culture = "de-DE", Lca = ClientTestData.NewLca() };
+                var word = new Document();
+                new DocumentBuilder(word).Writeln("Brick");
+                new EpdDocumentContainer(data, word).Save(Path.Combine(folder, "brick.epd"));
+
+                var document = EpdDocument.Open(Path.Combine(folder, "brick.epd"));
+                var server = document.Data.Lca.DeepCopy();
+                server.LastChangedDate = new DateTime(2021, 5, 1);
+                server.Tables[0].Values[0].Value = 42;
+                document.Lca.CheckForConflicts(server);
+                document.Lca.AdoptServerVersion();
+                document.RefreshRenderedDocumentAsync().Wait();
+
+                Assert.True(document.IsDirty);
+                Assert.Equal(1, document.RenderedDocument.Pages.Count());
+
+                document.Save(Path.Combine(folder, "saved.epd"));
+                Assert.False(document.IsDirty);
+                var reopened = EpdDocument.Open(Path.Combine(folder, "saved.epd"));
+                Assert.Equal("Brick", reopened.Data.ProductName);
+                Assert.Equal(42, reopened.Data.Lca.Tables[0].Values[0].Value);
+                document.Dispose();
+                reopened.Dispose();
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
