@@ -141,6 +141,17 @@ namespace Lie.Client.Domain
         }
 
         /// <summary>
+        /// The document with its assets as one package, as the server stores it.
+        /// </summary>
+        public byte[] ToBytes()
+        {
+            lock (this.lockObject)
+            {
+                return this.DocumentContainer.ToBytes();
+            }
+        }
+
+        /// <summary>
         /// A part of the document has changed: marks it dirty and renders it anew.
         /// </summary>
         public void OnDocumentUpdateRequired(object sender, EventArgs e)
