@@ -1,0 +1,107 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Aspose.Words;
+using Lie.Client.Domain;
+using Lie.Client.OnlineServices;
+using Lie.Client.Tools;
+using Lie.Client.ViewModels;
+using Lie.Legacy;
+using Telerik.Windows.Controls;
+using VeldaZo;
+using VeldaZo.Enums;
+using Xunit;
+
+namespace Lie.Tests.LieClient
+{
+    /// <summary>
+    /// The lists of the edit page as the server sends them, and the dialogs the page opens on them.
+    /// </summary>
+    [Collection("LocalizationHelper")]
+    public class EditUsersAndAttachmentsTests : IDisposable
+    {
+        private readonly EditViewModel page = EditViewModel.Instance;
+
+        public EditUsersAndAttachmentsTests()
+        {
+            ClientTestData.UseClientResources();
+            this.page.Document = new EpdDocument(new EpdDocumentContainer(new EpdDocumentPoco { Epd2LanguageId = 7 }, new Document()));
+        }
+
+        public void Dispose()
+        {
+            Authentication.AuthenticatedUserId = Guid.Empty;
+            this.page.Document = null;
+        }
+
+        [Fact]
+        public void ListedUsersAreEditedAndRemovedThroughTheirDialogsWithTheRolesTheirRightsAllow()
+        {
+            Guid anna = Guid.NewGuid(), ben = Guid.NewGuid();
+            this.page.ShowDocumentUsers(new[]
+            {
+                new EpdAuthorisationListEntryPoco { Id = 1, UserId = anna, FirstName = "Anna", LastName = "Arndt", EpdRole = EpdRoleType.ResponsiblePerson },
+                new EpdAuthorisationListEntryPoco { Id = 2, UserId = ben, FirstName = "Ben", LastName = "Brandt", Email = "ben@velda.example", EpdRole = EpdRoleType.Editor, CanEdit = true, CanDelete = true }
+            });
+            var entries = this.page.DocumentUsers.ToArray();
+            Assert.Equal(new[] { "Responsible person", "Editor" }, entries.Select(e => e.Role));
+            Assert.True(entries[0].IsResponsiblePerson);
+
+            // Ben can't move the responsible person to another role; she can hand hers on to him.
+            Authentication.AuthenticatedUserId = ben;
+            var editAnna = EditViewModelTests.Requested<DocumentUserEditViewModel>(() => this.page.EditDocumentUserCommand.Execute(entries[0]));
+            Assert.Equal(new[] { EpdRoleType.ResponsiblePerson }, editAnna.EpdRoleValues.Keys);
+            Authentication.AuthenticatedUserId = anna;
+            var editBen = EditViewModelTests.Requested<DocumentUserEditViewModel>(() => this.page.EditDocumentUserCommand.Execute(entries[1]));
+            Assert.Equal(2, editBen.EpdAuthorisationId);
+            Assert.Equal(7, editBen.Epd2LanguageId);
+            Assert.Equal("ben@velda.example", editBen.Email);
+            Assert.Contains(EpdRoleType.ResponsiblePerson, editBen.EpdRoleValues.Keys);
+
+            // The role unchanged, the dialog closes without asking the server.
+            var closed = false;
+            editBen.CloseOverlayRequested += (s, e) => closed = true;
+            editBen.OkCommand.Execute(null);
+            Assert.True(SpinWait.SpinUntil(() => closed, TimeSpan.FromSeconds(10)));
+
+            var delete = EditViewModelTests.Requested<DocumentUserDeleteViewModel>(() => this.page.DeleteDocumentUserCommand.Execute(entries[1]));
+            Assert.Equal(ben, delete.UserId);
+            Assert.Equal("Do you really want to remove Ben Brandt from this EPD?", delete.Message);
+            EditViewModelTests.Requested<DocumentUserAddViewModel>(() => this.page.AddDocumentUserCommand.Execute(null)).CancelCommand.Execute(null);
+            editAnna.CancelCommand.Execute(null);
+            delete.CancelCommand.Execute(null);
+        }
+
+        [Fact]
+        public void AListedAttachmentIsEditedAndDeletedThroughItsDialogs()
+        {
+            var id = Guid.NewGuid();
+            this.page.ShowAttachments(new[] { new EpdAttachmentListEntryPoco { Id = id, FileName = "test.pdf", Description = "Test report", IsPublic = true, CanDelete = true, CanDownload = true } });
+            var entry = this.page.Attachments.Single();
+
+            var edit = EditViewModelTests.Requested<DocumentAttachmentEditViewModel>(() => this.page.EditAttachmentCommand.Execute(entry));
+            Assert.Equal(id, edit.AttachmentId);
+            Assert.Equal("test.pdf", edit.FileName);
+            Assert.Equal("Test report", edit.Description);
+            Assert.True(edit.IsPublic);
+
+            var delete = EditViewModelTests.Requested<DocumentAttachmentDeleteViewModel>(() => this.page.DeleteAttachmentCommand.Execute(entry));
+            Assert.Equal(id, delete.AttachmentId);
+            Assert.Equal("Do you really want to delete the attachment \"test.pdf\"?", delete.ConfirmMessage);
+            EditViewModelTests.Requested<DocumentAttachmentAddViewModel>(() => this.page.AddAttachmentCommand.Execute(null)).CancelCommand.Execute(null);
+            edit.CancelCommand.Execute(null);
+            delete.CancelCommand.Execute(null);
+        }
+
+        [Fact]
+        public void TheContactLibrarySearchFindsNamesAnywhereInTheNameWhateverTheCase()
+        {
+            var velda = new LegalPersonPoco { Name = "Velda Baustoffe" };
+            var contacts = new[] { velda, new LegalPersonPoco { Name = "Brick & Co" }, new LegalPersonPoco() };
+            var filter = new ContactFilterBehavior();
+
+            Assert.Equal(new object[] { velda }, filter.FindMatchingItems("BAUSTOFF", contacts, null, "Name", TextSearchMode.StartsWith));
+            Assert.Equal(3, filter.FindMatchingItems(" ", contacts, null, "Name", TextSearchMode.StartsWith).Count());
+        }
+    }
+}
