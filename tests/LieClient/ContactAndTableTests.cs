@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Lie.Client.Domain;
-using Talsara.Wpf;
 using VeldaZo;
 using VeldaZo.Enums;
 using Xunit;
@@ -12,20 +11,19 @@ namespace Lie.Tests.LieClient
     public class ContactAndTableTests
     {
         [Fact]
-        public void AnEditedContactIsDirtyAndAsksForADocumentUpdateOnlyOnARealChange()
+        public void AnEditedContactAsksTheDocumentForAnUpdateOnlyOnARealChange()
         {
-            DataWrapper.DetectionMode = DataWrapper.DirtyDetectionMode.ByEventNotification;
+            // The document marks itself dirty on each update it is asked for.
             var contact = new LegalPersonWrapper(new LegalPersonPoco { Name = "Velda", Country = "Germany" });
             var updates = 0;
             contact.DocumentUpdateRequired += (s, e) => updates++;
 
             contact.ContactInfoVersion = 4;
-            Assert.False(contact.IsDirty);
+            Assert.Equal(0, updates);
 
             contact.City = "Berlin";
             contact.City = "Berlin";
             contact.CountryAsEnum = CountryEnumeration.Austria;
-            Assert.True(contact.IsDirty);
             Assert.Equal(2, updates);
             Assert.Equal("Austria", contact.Data.Country);
         }

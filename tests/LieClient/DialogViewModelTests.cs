@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using System.Threading;
+using System.Threading.Tasks;
 using Lie.Client.ViewModels;
 using Xunit;
 
@@ -14,20 +14,20 @@ namespace Lie.Tests.LieClient
     public class DialogViewModelTests
     {
         [Fact]
-        public void TheAttachmentDialogAsksForAFileAndThenADescriptionBeforeUploading()
+        public async Task TheAttachmentDialogAsksForAFileAndThenADescriptionBeforeUploading()
         {
             ClientTestData.UseClientResources();
             var dialog = new DocumentAttachmentAddViewModel { Epd2LanguageId = 3 };
 
             dialog.OkCommand.Execute(null);
-            AssertBecomes("Please select a file.", () => dialog.Message);
+            await AssertBecomes("Please select a file.", () => dialog.Message);
 
             var file = Path.GetTempFileName();
             try
             {
                 dialog.FullPath = file;
                 dialog.OkCommand.Execute(null);
-                AssertBecomes("Please enter a description.", () => dialog.Message);
+                await AssertBecomes("Please enter a description.", () => dialog.Message);
             }
             finally
             {
@@ -36,7 +36,7 @@ namespace Lie.Tests.LieClient
         }
 
         [Fact]
-        public void TheUserDialogChecksTheAddressBeforeSearchingAndWantsASearchBeforeAdding()
+        public async Task TheUserDialogChecksTheAddressBeforeSearchingAndWantsASearchBeforeAdding()
         {
             ClientTestData.UseClientResources();
             var dialog = new DocumentUserAddViewModel { Email = "info at velda" };
@@ -45,12 +45,15 @@ namespace Lie.Tests.LieClient
             Assert.Equal("Please enter a valid e-mail address.", dialog.ErrorMessage);
 
             dialog.OkCommand.Execute(null);
-            AssertBecomes("Please search for the e-mail address first.", () => dialog.ErrorMessage);
+            await AssertBecomes("Please search for the e-mail address first.", () => dialog.ErrorMessage);
         }
 
-        private static void AssertBecomes(string expected, Func<string> actual)
+        private static async Task AssertBecomes(string expected, Func<string> actual)
         {
-            SpinWait.SpinUntil(() => actual() == expected, TimeSpan.FromSeconds(10));
+            for (var waited = 0; waited < 10000 && actual() != expected; waited += 20)
+            {
+                await Task.Delay(20);
+            }
             Assert.Equal(expected, actual());
         }
     }

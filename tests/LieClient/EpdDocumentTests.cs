@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Aspose.Words;
 using Lie.Client.Domain;
 using Lie.Legacy;
@@ -14,7 +15,7 @@ namespace Lie.Tests.LieClient
     public class EpdDocumentTests
     {
         [Fact]
-        public void AChangedPartMarksTheDocumentDirtyAndRendersItAndSavingKeepsTheChange()
+        public async Task AChangedPartMarksTheDocumentDirtyAndRendersItAndSavingKeepsTheChange()
         {
             ClientTestData.UseClientResources();
             var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -32,10 +33,10 @@ namespace Lie.Tests.LieClient
                 server.Tables[0].Values[0].Value = 42;
                 document.Lca.CheckForConflicts(server);
                 document.Lca.AdoptServerVersion();
-                document.RefreshRenderedDocumentAsync().Wait();
+                await document.RefreshRenderedDocumentAsync();
 
                 Assert.True(document.IsDirty);
-                Assert.Equal(1, document.RenderedDocument.Pages.Count());
+                Assert.Single(document.RenderedDocument.Pages);
 
                 document.Save(Path.Combine(folder, "saved.epd"));
                 Assert.False(document.IsDirty);

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reactive.Subjects;
+using System.Threading.Tasks;
 using Microsoft.Practices.EnterpriseLibrary.SemanticLogging;
 using Talsara.Logging.Extensions;
 using Xunit;
@@ -13,7 +14,7 @@ namespace Lie.Tests.LieClient
     public class LoggrSinkTests
     {
         [Fact]
-        public void AnEntryTheSinkReceivesIsPostedToTheLogService()
+        public async Task AnEntryTheSinkReceivesIsPostedToTheLogService()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -32,11 +33,12 @@ namespace Lie.Tests.LieClient
                     entries.OnNext(new EventEntry(3, "An unhandled crash occurs.", new object[] { "crash" }, DateTimeOffset.Now,
                         new EventSchema("Lie.Client", "UnhandledException", EventLevel.Critical)));
 
-                    Assert.True(request.Wait(TimeSpan.FromSeconds(10)));
-                    string body = new StreamReader(request.Result.Request.InputStream).ReadToEnd();
-                    request.Result.Response.Close();
+                    Assert.Same(request, await Task.WhenAny(request, Task.Delay(TimeSpan.FromSeconds(10))));
+                    var context = await request;
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    context.Response.Close();
 
-                    Assert.Equal("POST", request.Result.Request.HttpMethod);
+                    Assert.Equal("POST", context.Request.HttpMethod);
                     Assert.Contains("text=An+unhandled+crash+occurs.", body);
                     Assert.Contains("tags=critical", body);
                 }

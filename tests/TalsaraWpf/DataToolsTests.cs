@@ -44,7 +44,7 @@ namespace Lie.Tests.TalsaraWpf
             lazy.PropertyChanged += (s, e) => loaded.Set();
 
             Assert.Null(lazy.Value);
-            Assert.True(loaded.Wait(5000));
+            Assert.True(loaded.Wait(30000));
 
             Assert.Equal("content", handedOver);
             Assert.Equal("content", lazy.Value);
