@@ -124,7 +124,9 @@ namespace Lie.Client.Domain
         /// </summary>
         public static EpdDocument Open(string fileName)
         {
-            return new EpdDocument(EpdDocumentContainer.Load(fileName)) { FileName = fileName };
+            var document = new EpdDocument(EpdDocumentContainer.Load(fileName)) { FileName = fileName };
+            document.RenderAsync();
+            return document;
         }
 
         /// <summary>
@@ -145,15 +147,24 @@ namespace Lie.Client.Domain
         /// </summary>
         public void OnDocumentUpdateRequired(object sender, EventArgs e)
         {
-            this.IsDirty = true;
             this.RefreshRenderedDocumentAsync();
+        }
+
+        /// <summary>
+        /// Called after a change of the data (also by the lists of owners and creators, which raise
+        /// no update event): marks the document dirty and renders it anew.
+        /// </summary>
+        public Task RefreshRenderedDocumentAsync()
+        {
+            this.IsDirty = true;
+            return this.RenderAsync();
         }
 
         /// <summary>
         /// Writes the data (properties, LCA tables, images) into the Word document and renders its
         /// pages in the background. A newer call cancels a rendering still running.
         /// </summary>
-        public Task RefreshRenderedDocumentAsync()
+        private Task RenderAsync()
         {
             CancellationTokenSource cancellation = new CancellationTokenSource();
             Interlocked.Exchange(ref this.renderCancellation, cancellation)?.Cancel();
