@@ -1,11 +1,6 @@
-using Talsara.Animations.Business;
-using Lie.Client.Business;
-using Lie.Client.Configuration;
 using Lie.Client.Domain.Base;
-using Lie.Client.Localization;
 using Lie.Client.Tools;
 using Lie.Legacy.Extensions;
-using Lie.Model.Appl;
 using Ninject;
 using System;
 using System.Linq;
@@ -15,20 +10,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Aspose.Words;
-using Talsara.Animations.Business;
 using Talsara.Animations.Controls;
 using Talsara.Attributes;
-using Talsara.Drivers.Services;
-using Talsara.Handlers;
-using Talsara.Ioc;
 using Talsara.Services;
-using Talsara.Tools.Messaging;
 using Talsara.UI;
-using Lie.Client.Business;
-using Lie.Client.Configuration;
 using Lie.Legacy;
 using Lie.Legacy.Documents;
-using Lie.Legacy.Domain;
 using Lie.Legacy.Extensions;
 using Shared.Logging;
 
@@ -242,7 +229,8 @@ namespace Lie.Client.Domain
         {
             try
             {
-                var processedHtml = Talsara.Tools.HtmlHelper.CleanOfScripts(value);
+                // Blank text gives null here; it is kept empty so the bookmark is cleared.
+                var processedHtml = Talsara.Tools.HtmlHelper.CleanOfScripts(value) ?? string.Empty;
                 
                 processedHtml = RemoveFileUriFormat(processedHtml);
 
@@ -307,7 +295,11 @@ namespace Lie.Client.Domain
                 this.nextContent = null;
                 _nextThreadWaiting = false;
 
-                ReplaceBookmarkContentWithHtml(value);
+                // Null means an earlier waiter has already written the latest text.
+                if (value != null)
+                {
+                    ReplaceBookmarkContentWithHtml(value);
+                }
                 
                 // The lock is held across the whole Aspose update, so document changes from all
                 // links are serialized.
