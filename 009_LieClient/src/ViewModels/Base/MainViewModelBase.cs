@@ -101,8 +101,11 @@ namespace Lie.Client.ViewModels.Base
                     await page.SaveMaybeDirtyItem();
 	                return true;
 	            // if user chooses no, discard
-	            default:
+	            case DialogResult.No:
 	                return true;
+	            // no answer (the wait for the dialog timed out): stay, keeping the changes
+	            default:
+	                return false;
 	        }
         }
 
