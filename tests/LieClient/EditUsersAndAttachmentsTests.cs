@@ -22,14 +22,16 @@ namespace Lie.Tests.LieClient
     {
         private readonly EditViewModel page = EditViewModel.Instance;
 
+        private readonly MainViewModel main = Shell.NewMainViewModel();
+
         public EditUsersAndAttachmentsTests()
         {
-            ClientTestData.UseClientResources();
             this.page.Document = new EpdDocument(new EpdDocumentContainer(new EpdDocumentPoco { Epd2LanguageId = 7 }, new Document()));
         }
 
         public void Dispose()
         {
+            this.main.IsLoggedIn = false;
             Authentication.AuthenticatedUserId = Guid.Empty;
             this.page.Document = null;
         }
@@ -45,7 +47,18 @@ namespace Lie.Tests.LieClient
             });
             var entries = this.page.DocumentUsers.ToArray();
             Assert.Equal(new[] { "Responsible person", "Editor" }, entries.Select(e => e.Role));
-            Assert.True(entries[0].IsResponsiblePerson);
+
+            // Logged out nothing can be changed; logged in, what the rights allow, and the
+            // responsible person is never removed.
+            this.main.IsLoggedIn = false;
+            Assert.False(this.page.EditDocumentUserCommand.CanExecute(entries[1]));
+            Assert.Equal("Log in to edit users.", entries[1].TooltipEditButton);
+            this.main.IsLoggedIn = true;
+            Assert.True(this.page.EditDocumentUserCommand.CanExecute(entries[1]));
+            Assert.True(this.page.DeleteDocumentUserCommand.CanExecute(entries[1]));
+            Assert.False(this.page.EditDocumentUserCommand.CanExecute(entries[0]));
+            Assert.False(this.page.DeleteDocumentUserCommand.CanExecute(entries[0]));
+            Assert.Equal("A user with the role \"Responsible person\" cannot be removed.", entries[0].TooltipDeleteButton);
 
             // Ben can't move the responsible person to another role; she can hand hers on to him.
             Authentication.AuthenticatedUserId = ben;
@@ -73,11 +86,25 @@ namespace Lie.Tests.LieClient
         }
 
         [Fact]
-        public void AListedAttachmentIsEditedAndDeletedThroughItsDialogs()
+        public void ListedAttachmentsAreEditedAndDeletedThroughTheirDialogsAsLoginAndRightsAllow()
         {
             var id = Guid.NewGuid();
-            this.page.ShowAttachments(new[] { new EpdAttachmentListEntryPoco { Id = id, FileName = "test.pdf", Description = "Test report", IsPublic = true, CanDelete = true, CanDownload = true } });
-            var entry = this.page.Attachments.Single();
+            this.page.ShowAttachments(new[]
+            {
+                new EpdAttachmentListEntryPoco { Id = id, FileName = "test.pdf", Description = "Test report", IsPublic = true, CanDelete = true, CanDownload = true },
+                new EpdAttachmentListEntryPoco { Id = Guid.NewGuid(), FileName = "other.pdf", CanDownload = true }
+            });
+            var entry = this.page.Attachments.First();
+            var other = this.page.Attachments.Last();
+
+            this.main.IsLoggedIn = false;
+            Assert.False(this.page.DownloadAttachmentCommand.CanExecute(entry));
+            Assert.False(this.page.AddAttachmentCommand.CanExecute(null));
+            this.main.IsLoggedIn = true;
+            Assert.True(this.page.DownloadAttachmentCommand.CanExecute(other));
+            Assert.True(this.page.AddAttachmentCommand.CanExecute(null));
+            Assert.False(this.page.EditAttachmentCommand.CanExecute(other));
+            Assert.Equal("You do not have the rights to delete this attachment.", other.TooltipDelete);
 
             var edit = EditViewModelTests.Requested<DocumentAttachmentEditViewModel>(() => this.page.EditAttachmentCommand.Execute(entry));
             Assert.Equal(id, edit.AttachmentId);

@@ -91,8 +91,7 @@ namespace Lie.Client.ViewModels
         }
 
         /// <summary>
-        /// The open document. A new one replaces the state of the previous one, which is disposed,
-        /// and is rendered at once.
+        /// The open document. A new one replaces the state of the previous one, which is disposed.
         /// </summary>
         public EpdDocument Document
         {
@@ -123,7 +122,12 @@ namespace Lie.Client.ViewModels
                 this.OnPropertyChanged(() => this.ProductName);
                 this.OnPropertyChanged(() => this.ManufacturerName);
 
-                value?.RefreshRenderedDocumentAsync();
+                // A document opened from a file renders itself; a downloaded one, not saved yet, is
+                // rendered here.
+                if (value != null && value.FileName == null)
+                {
+                    value.RefreshRenderedDocumentAsync();
+                }
             }
         }
 
