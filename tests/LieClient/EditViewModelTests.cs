@@ -166,7 +166,7 @@ namespace Lie.Tests.LieClient
             EditViewModel.Instance.DialogRequested += handler;
             try
             {
-                action();
+                new SerialSynchronizationContext().Send(_ => action(), null);
             }
             finally
             {
