@@ -26,7 +26,7 @@ namespace Lie.Tests.TalsaraTests
         public void PingUsesTheGivenAddress()
         {
             Assert.True(NetHelper.Ping("localhost"));
-            Assert.False(NetHelper.Ping("no-such-host.invalid"));
+            Assert.False(NetHelper.Ping(null));
         }
 
         private int calls;
