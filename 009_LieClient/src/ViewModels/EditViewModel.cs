@@ -3,6 +3,7 @@ namespace Lie.Client.ViewModels
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
+    using System.ComponentModel;
     using System.IO;
     using System.Linq;
     using System.ServiceModel.Security;
@@ -127,6 +128,11 @@ namespace Lie.Client.ViewModels
                 if (value != null && value.FileName == null)
                 {
                     value.RefreshRenderedDocumentAsync();
+                }
+
+                if (value != null)
+                {
+                    value.PropertyChanged += this.OnDocumentPropertyChanged;
                 }
             }
         }
@@ -451,6 +457,19 @@ namespace Lie.Client.ViewModels
                 CanDownload = a.CanDownload
             }).ToArray();
             this.AttachmentsMessage = LocalizationHelper.GetLocalizedString(() => Resources.DownloadAttachmentsListStatusEnumDownloadComplete);
+        }
+
+        /// <summary>
+        /// A new rendering of the pages marks nothing; the choice in the chapter tree is marked on
+        /// it again.
+        /// </summary>
+        private void OnDocumentPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var container = this.SelectedTreeItem as IBookmarkLinkContainer;
+            if (e.PropertyName == nameof(EpdDocument.RenderedDocument) && container != null)
+            {
+                this.Document?.RenderedDocument?.ShowOccurences(container);
+            }
         }
 
         private void SetDocumentProperty(string value, string current, Action<string> set, System.Linq.Expressions.Expression<Func<string>> property)

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using Talsara.Extensions;
+using Lie.Client.Domain;
 using Lie.Client.ViewModels;
 
 namespace Lie.Client.Views {
@@ -59,6 +60,33 @@ namespace Lie.Client.Views {
             // The control must be focusable to take focus from editors inside it on click.
             this.Focusable = true;
             this.Focus();
+        }
+
+        private void PreviewPage_OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
+            var pageElement = sender as FrameworkElement;
+            var page = pageElement?.DataContext as RenderedDocumentPage;
+            var viewModel = this.DataContext as EditViewModel;
+            var renderedDocument = viewModel?.Document?.RenderedDocument;
+            if (page == null || renderedDocument == null || pageElement.ActualWidth <= 0 || pageElement.ActualHeight <= 0) {
+                return;
+            }
+
+            // The occurrences hold their areas as fractions of the page, so the click is given
+            // the same way.
+            var position = e.GetPosition(pageElement);
+            var bookmarkName = renderedDocument.GetBookmarkNameFromCursorPosition(page.PageIndex, new Vector(position.X / pageElement.ActualWidth, position.Y / pageElement.ActualHeight));
+            if (bookmarkName == null) {
+                return;
+            }
+
+            // The bookmark under the cursor is chosen in the chapter tree, which marks it in the
+            // preview and opens its editor.
+            var link = viewModel.Document.Chapters.SelectMany(c => c.Contents).SelectMany(c => c.Bookmarks).FirstOrDefault(b => b.Name == bookmarkName);
+            if (link == null) {
+                return;
+            }
+            viewModel.SelectedTabIndex = EditViewModel.TabIndexChapters;
+            viewModel.SelectedTreeItem = link;
         }
     }
 }
