@@ -26,12 +26,14 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging
 
     public class EventEntry
     {
+        private readonly DateTimeOffset timestamp;
+
         public EventEntry(int eventId, string formattedMessage, IEnumerable<object> payload, DateTimeOffset timestamp, EventSchema schema)
         {
             EventId = eventId;
             FormattedMessage = formattedMessage;
             Payload = new ReadOnlyCollection<object>((payload ?? Enumerable.Empty<object>()).ToList());
-            Timestamp = timestamp;
+            this.timestamp = timestamp;
             Schema = schema;
         }
 
@@ -41,13 +43,11 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging
 
         public ReadOnlyCollection<object> Payload { get; private set; }
 
-        public DateTimeOffset Timestamp { get; private set; }
-
         public EventSchema Schema { get; private set; }
 
         public string GetFormattedTimestamp(string format)
         {
-            return Timestamp.ToString(format, CultureInfo.InvariantCulture);
+            return timestamp.ToString(format, CultureInfo.InvariantCulture);
         }
 
         internal static EventEntry Create(EventWrittenEventArgs e)

@@ -5,20 +5,19 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging
 {
     public class SinkSubscription<TSink> : IDisposable
     {
+        private readonly IDisposable subscription;
+        private readonly TSink sink;
+
         public SinkSubscription(IDisposable subscription, TSink sink)
         {
-            Subscription = subscription;
-            Sink = sink;
+            this.subscription = subscription;
+            this.sink = sink;
         }
-
-        public IDisposable Subscription { get; private set; }
-
-        public TSink Sink { get; private set; }
 
         public void Dispose()
         {
-            Subscription.Dispose();
-            var disposable = Sink as IDisposable;
+            subscription.Dispose();
+            var disposable = sink as IDisposable;
             if (disposable != null)
             {
                 disposable.Dispose();

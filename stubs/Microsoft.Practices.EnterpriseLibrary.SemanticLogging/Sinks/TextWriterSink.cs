@@ -8,20 +8,12 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Sinks
 {
     public enum RollFileExistsBehavior
     {
-        Overwrite,
-        Increment
+        Overwrite
     }
 
     public enum RollInterval
     {
-        None,
-        Minute,
-        Hour,
-        Day,
-        Week,
-        Month,
-        Year,
-        Midnight
+        None
     }
 
     public class ConsoleSink : IObserver<EventEntry>
@@ -60,30 +52,29 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Sinks
     /// <summary>
     /// Appends formatted entries to a file. Rolling by size or interval is not done: the only caller asks for neither.
     /// </summary>
-    public class RollingFlatFileSink : IObserver<EventEntry>, IDisposable
+    public class RollingFlatFileSink : IObserver<EventEntry>
     {
         private readonly object sync = new object();
         private readonly IEventTextFormatter formatter;
+        private readonly string fileName;
 
         public RollingFlatFileSink(string fileName, IEventTextFormatter formatter)
         {
-            FileName = Path.GetFullPath(fileName);
+            this.fileName = Path.GetFullPath(fileName);
             this.formatter = formatter;
-            string folder = Path.GetDirectoryName(FileName);
+            string folder = Path.GetDirectoryName(this.fileName);
             if (!string.IsNullOrEmpty(folder))
             {
                 Directory.CreateDirectory(folder);
             }
         }
 
-        public string FileName { get; private set; }
-
         public void OnNext(EventEntry value)
         {
             string text = ConsoleSink.Format(formatter, value);
             lock (sync)
             {
-                File.AppendAllText(FileName, text, Encoding.UTF8);
+                File.AppendAllText(fileName, text, Encoding.UTF8);
             }
         }
 
@@ -92,10 +83,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Sinks
         }
 
         public void OnCompleted()
-        {
-        }
-
-        public void Dispose()
         {
         }
     }
