@@ -11,7 +11,10 @@ namespace Talsara.Serialization.Base
     {
         public abstract void Serialize<T>(Stream stream, T dataObject) where T : class;
 
-        public abstract T Deserialize<T>(Stream stream) where T : class;
+        public virtual T Deserialize<T>(Stream stream) where T : class
+        {
+            return (T)Deserialize(stream, typeof(T));
+        }
 
         public abstract object Deserialize(Stream stream, Type type);
 

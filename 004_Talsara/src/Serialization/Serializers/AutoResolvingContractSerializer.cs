@@ -19,11 +19,6 @@ namespace Talsara.Serialization.Serializers
             CreateSerializer(dataObject.GetType()).WriteObject(stream, dataObject);
         }
 
-        public override T Deserialize<T>(Stream stream)
-        {
-            return (T)Deserialize(stream, typeof(T));
-        }
-
         public override object Deserialize(Stream stream, Type type)
         {
             return CreateSerializer(type).ReadObject(stream);

@@ -17,11 +17,6 @@ namespace Talsara.Serialization.Serializers
             new DataContractJsonSerializer(dataObject.GetType(), AdditionalTypes).WriteObject(stream, dataObject);
         }
 
-        public override T Deserialize<T>(Stream stream)
-        {
-            return (T)Deserialize(stream, typeof(T));
-        }
-
         public override object Deserialize(Stream stream, Type type)
         {
             return new DataContractJsonSerializer(type, AdditionalTypes).ReadObject(stream);

@@ -23,11 +23,6 @@ namespace Talsara.Serialization.Serializers
             writer.Flush();
         }
 
-        public override T Deserialize<T>(Stream stream)
-        {
-            return (T)Deserialize(stream, typeof(T));
-        }
-
         public override object Deserialize(Stream stream, Type type)
         {
             var reader = new StreamReader(stream, Encoding.UTF8);

@@ -16,11 +16,6 @@ namespace Talsara.Serialization.Serializers
             CreateSerializer(dataObject.GetType()).Serialize(stream, dataObject);
         }
 
-        public override T Deserialize<T>(Stream stream)
-        {
-            return (T)Deserialize(stream, typeof(T));
-        }
-
         public override object Deserialize(Stream stream, Type type)
         {
             return CreateSerializer(type).Deserialize(stream);
