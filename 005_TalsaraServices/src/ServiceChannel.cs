@@ -14,7 +14,6 @@ namespace Talsara.Services
 
         public ServiceChannel(string endpoint, T service)
         {
-            Endpoint = endpoint;
             Service = service;
             ownsChannel = true;
         }
@@ -23,8 +22,6 @@ namespace Talsara.Services
         {
             Service = service;
         }
-
-        public string Endpoint { get; private set; }
 
         public T Service { get; private set; }
 
