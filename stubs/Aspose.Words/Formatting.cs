@@ -15,8 +15,7 @@ namespace Aspose.Words
 
     public enum LineStyle
     {
-        None,
-        Single
+        None
     }
 
     public enum Underline

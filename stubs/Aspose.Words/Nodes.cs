@@ -264,13 +264,7 @@ namespace Aspose.Words
             section.Body.AppendChild(new Paragraph(this));
         }
 
-        /// <summary>Loads a file the stand-in saved (its own XML of the node tree).</summary>
-        public Document(string fileName) : base(null)
-        {
-            doc = this;
-            using (FileStream stream = File.OpenRead(fileName)) DocumentStore.Read(this, stream);
-        }
-
+        /// <summary>Loads a stream the stand-in saved (its own XML of the node tree).</summary>
         public Document(Stream stream) : base(null)
         {
             doc = this;
@@ -305,11 +299,6 @@ namespace Aspose.Words
         public void UpdatePageLayout()
         {
             // The stand-in does no layout.
-        }
-
-        public void Save(string fileName)
-        {
-            using (FileStream stream = File.Create(fileName)) Save(stream, SaveFormat.Docx);
         }
 
         public void Save(Stream stream, SaveFormat saveFormat)
