@@ -18,9 +18,7 @@ namespace Telerik.Windows.Controls
 
         public static readonly DependencyProperty TextSearchPathProperty = DependencyProperty.Register(nameof(TextSearchPath), typeof(string), typeof(RadAutoCompleteBox), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty TextSearchModeProperty = DependencyProperty.Register(nameof(TextSearchMode), typeof(TextSearchMode), typeof(RadAutoCompleteBox), new PropertyMetadata(TextSearchMode.Contains));
-
-        public static readonly DependencyProperty FilteringBehaviorProperty = DependencyProperty.Register(nameof(FilteringBehavior), typeof(FilteringBehavior), typeof(RadAutoCompleteBox), new PropertyMetadata(null));
+        public static readonly DependencyProperty FilteringBehaviorProperty = DependencyProperty.Register(nameof(FilteringBehavior), typeof(FilteringBehavior), typeof(RadAutoCompleteBox), new PropertyMetadata(null, (d, e) => ((RadAutoCompleteBox)d).Filter()));
 
         private readonly TextBox searchBox = new TextBox();
 
@@ -61,12 +59,6 @@ namespace Telerik.Windows.Controls
             set { SetValue(TextSearchPathProperty, value); }
         }
 
-        public TextSearchMode TextSearchMode
-        {
-            get { return (TextSearchMode)GetValue(TextSearchModeProperty); }
-            set { SetValue(TextSearchModeProperty, value); }
-        }
-
         public FilteringBehavior FilteringBehavior
         {
             get { return (FilteringBehavior)GetValue(FilteringBehaviorProperty); }
@@ -93,12 +85,12 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>
-        /// Lists the items matching the typed text.
+        /// Lists the items the filtering behavior finds for the typed text (none without items or behavior).
         /// </summary>
         private void Filter()
         {
             var items = this.ItemsSource?.Cast<object>().ToList();
-            this.matches.ItemsSource = items == null ? null : (this.FilteringBehavior ?? new FilteringBehavior()).FindMatchingItems(this.searchBox.Text, items, Enumerable.Empty<object>(), this.TextSearchPath, this.TextSearchMode).ToList();
+            this.matches.ItemsSource = items == null ? null : this.FilteringBehavior?.FindMatchingItems(this.searchBox.Text, items, Enumerable.Empty<object>(), this.TextSearchPath, TextSearchMode.Contains).ToList();
         }
     }
 }

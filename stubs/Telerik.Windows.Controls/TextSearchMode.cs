@@ -5,10 +5,6 @@ namespace Telerik.Windows.Controls
     {
         StartsWith,
 
-        Contains,
-
-        StartsWithCaseSensitive,
-
-        ContainsCaseSensitive
+        Contains
     }
 }
