@@ -28,7 +28,7 @@ namespace Aspose.Words
 
     public enum SaveFormat
     {
-        // The stand-in writes its own XML of the node tree for every format but Png.
+        // Docx: the stand-in's own XML of the node tree; Png: a page image.
         Docx,
         Png
     }
@@ -301,20 +301,16 @@ namespace Aspose.Words
             // The stand-in does no layout.
         }
 
+        /// <summary>Writes the stand-in's own XML of the node tree (the project saves only as Docx).</summary>
         public void Save(Stream stream, SaveFormat saveFormat)
         {
-            if (saveFormat == SaveFormat.Png) DocumentStore.WritePage(this, stream, new ImageSaveOptions(saveFormat));
-            else DocumentStore.Write(this, stream);
+            DocumentStore.Write(this, stream);
         }
 
-        /// <summary>Writes a blank page image of the page's size, since the stand-in renders nothing.</summary>
+        /// <summary>Writes a blank PNG page image of the page's size, since the stand-in renders nothing.</summary>
         public void Save(string fileName, ImageSaveOptions saveOptions)
         {
-            using (FileStream stream = File.Create(fileName))
-            {
-                if (saveOptions.SaveFormat == SaveFormat.Png) DocumentStore.WritePage(this, stream, saveOptions);
-                else DocumentStore.Write(this, stream);
-            }
+            using (FileStream stream = File.Create(fileName)) DocumentStore.WritePage(this, stream, saveOptions);
         }
 
         private void Adopt(Node node)

@@ -4,12 +4,10 @@ namespace Aspose.Words.Saving
 {
     public class ImageSaveOptions
     {
+        /// <summary>The project asks only for Png, the one image format the stand-in writes.</summary>
         public ImageSaveOptions(SaveFormat saveFormat)
         {
-            SaveFormat = saveFormat;
         }
-
-        public SaveFormat SaveFormat { get; }
 
         public int PageIndex { get; set; }
 
