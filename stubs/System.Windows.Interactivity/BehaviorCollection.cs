@@ -1,4 +1,4 @@
-// Stand-in for System.Windows.Interactivity's BehaviorCollection: the behaviors of one element, attached as they are added and detached as they are removed.
+// Stand-in for System.Windows.Interactivity's BehaviorCollection: the behaviors of one element, attached as they are added.
 using System.Collections.ObjectModel;
 
 namespace System.Windows.Interactivity
@@ -16,28 +16,6 @@ namespace System.Windows.Interactivity
         {
             item.Attach(owner);
             base.InsertItem(index, item);
-        }
-
-        protected override void SetItem(int index, Behavior item)
-        {
-            this[index].Detach();
-            item.Attach(owner);
-            base.SetItem(index, item);
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Detach();
-            base.RemoveItem(index);
-        }
-
-        protected override void ClearItems()
-        {
-            foreach (var behavior in this)
-            {
-                behavior.Detach();
-            }
-            base.ClearItems();
         }
     }
 }
