@@ -28,7 +28,7 @@ namespace Aspose.Words
 
     public enum SaveFormat
     {
-        // The stand-in writes its own XML of the node tree for every format but Png.
+        // Docx: the stand-in's own XML of the node tree; Png: a page image.
         Docx,
         Png
     }
@@ -264,13 +264,7 @@ namespace Aspose.Words
             section.Body.AppendChild(new Paragraph(this));
         }
 
-        /// <summary>Loads a file the stand-in saved (its own XML of the node tree).</summary>
-        public Document(string fileName) : base(null)
-        {
-            doc = this;
-            using (FileStream stream = File.OpenRead(fileName)) DocumentStore.Read(this, stream);
-        }
-
+        /// <summary>Loads a stream the stand-in saved (its own XML of the node tree).</summary>
         public Document(Stream stream) : base(null)
         {
             doc = this;
@@ -307,25 +301,16 @@ namespace Aspose.Words
             // The stand-in does no layout.
         }
 
-        public void Save(string fileName)
-        {
-            using (FileStream stream = File.Create(fileName)) Save(stream, SaveFormat.Docx);
-        }
-
+        /// <summary>Writes the stand-in's own XML of the node tree (the project saves only as Docx).</summary>
         public void Save(Stream stream, SaveFormat saveFormat)
         {
-            if (saveFormat == SaveFormat.Png) DocumentStore.WritePage(this, stream, new ImageSaveOptions(saveFormat));
-            else DocumentStore.Write(this, stream);
+            DocumentStore.Write(this, stream);
         }
 
-        /// <summary>Writes a blank page image of the page's size, since the stand-in renders nothing.</summary>
+        /// <summary>Writes a blank PNG page image of the page's size, since the stand-in renders nothing.</summary>
         public void Save(string fileName, ImageSaveOptions saveOptions)
         {
-            using (FileStream stream = File.Create(fileName))
-            {
-                if (saveOptions.SaveFormat == SaveFormat.Png) DocumentStore.WritePage(this, stream, saveOptions);
-                else DocumentStore.Write(this, stream);
-            }
+            using (FileStream stream = File.Create(fileName)) DocumentStore.WritePage(this, stream, saveOptions);
         }
 
         private void Adopt(Node node)
