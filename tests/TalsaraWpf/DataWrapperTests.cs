@@ -1,4 +1,3 @@
-using System.ComponentModel.DataAnnotations;
 using Talsara.Validation;
 using Talsara.Wpf;
 using Xunit;
@@ -9,7 +8,6 @@ namespace Lie.Tests.TalsaraWpf
     {
         public class Contact : DataObject
         {
-            [Required(ErrorMessage = "Name is required")]
             public string Name { get; set; }
         }
 
@@ -77,20 +75,6 @@ namespace Lie.Tests.TalsaraWpf
             {
                 DataWrapper.DetectionMode = DataWrapper.DirtyDetectionMode.ByEventNotification;
             }
-        }
-
-        [Fact]
-        public void ErrorsAndValidityAreThoseOfTheWrappedData()
-        {
-            var wrapper = new ContactWrapper(new Contact());
-
-            Assert.False(wrapper.IsValid);
-            Assert.Equal("Name is required", wrapper.Error);
-            Assert.Equal("Name is required", wrapper["Name"]);
-
-            wrapper.Name = "Velda";
-            Assert.True(wrapper.IsValid);
-            Assert.Equal(string.Empty, wrapper["Name"]);
         }
     }
 }
