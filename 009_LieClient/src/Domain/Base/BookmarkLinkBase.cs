@@ -30,8 +30,6 @@ namespace Lie.Client.Domain.Base
         /// </summary>
         public IEnumerable<BookmarkLink> Bookmarks => new[] { this };
 
-        public bool IsBookmark => true;
-
         public virtual bool IsBeingEdited
         {
             get { return this.Get(() => this.IsBeingEdited); }
