@@ -24,7 +24,7 @@ namespace Talsara.Update
 		/// The event ID here must match the one passed to WriteEvent, or the manifest that
 		/// listeners decode will not line up with the payload.
 		/// </summary>
-		[Event(1, Message = "Error in OnQueryContinueDragFailed!", Level = EventLevel.Error)]
+		[Event(1, Message = "Error in StartUpdateSilent!", Level = EventLevel.Error)]
 		public void StartUpdateSilentFailed(String error)
 		{
 			WriteEvent(1, error);

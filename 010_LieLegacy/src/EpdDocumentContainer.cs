@@ -59,6 +59,11 @@ namespace Lie.Legacy
         {
             get
             {
+                if (string.IsNullOrEmpty(assetName))
+                {
+                    return null;
+                }
+
                 string path = Path.Combine(AssetFolder, assetName);
                 return File.Exists(path) ? path : null;
             }

@@ -52,16 +52,17 @@ namespace EpdServer
                 {
                     return EpdResultType.UserNotAuthorized;
                 }
-                if (request.LcaAuthorId.HasValue && document.Authors.All(a => a.Id != request.LcaAuthorId.Value))
+                bool modification = request.ContactModificationRequestType == ContactModificationRequestType.Modification;
+                if (modification && request.LcaAuthorId.HasValue && document.Authors.All(a => a.Id != request.LcaAuthorId.Value))
                 {
                     return EpdResultType.AuthorNotFound;
                 }
-                if (request.DeclarationOwnerId.HasValue && document.Owners.All(o => o.Id != request.DeclarationOwnerId.Value))
+                if (modification && request.DeclarationOwnerId.HasValue && document.Owners.All(o => o.Id != request.DeclarationOwnerId.Value))
                 {
                     return EpdResultType.NotFound;
                 }
                 LegalPersonPoco contact = Data.State.Contacts.FirstOrDefault(c => c.ContactInfoId == request.ContactInfoId);
-                if (request.ContactModificationRequestType == ContactModificationRequestType.Modification && contact == null)
+                if (modification && contact == null)
                 {
                     return EpdResultType.NotFound;
                 }

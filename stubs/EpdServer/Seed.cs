@@ -89,7 +89,7 @@ namespace EpdServer
 
         private static void Copy(LegalPersonPoco contact, LegalPersonPoco person)
         {
-            person.Id = Guid.NewGuid();
+            person.Id = contact.Id;
             person.ContactInfoId = contact.ContactInfoId;
             person.ContactInfoVersion = contact.ContactInfoVersion;
             person.LastChangedDate = contact.LastChangedDate;

@@ -30,6 +30,7 @@ namespace Lie.Tests.LieClient
 
             Assert.Equal(42, local.Tables[0].Values[0].Value);
             Assert.NotSame(server.Tables[0], local.Tables[0]);
+            Assert.Equal(new DateTime(2021, 5, 1), local.LastChangedDate);
             Assert.Equal(1, updates);
         }
 

@@ -22,9 +22,13 @@ namespace Lie.Tests.LieClient
             Directory.CreateDirectory(folder);
             try
             {
-                var data = new EpdDocumentPoco { ProductName = "Brick", Culture = "de-DE", Lca = ClientTestData.NewLca() };
+                // The owner has no logo: the text properties after it must still be written.
+                var data = new EpdDocumentPoco { ProductName = "Brick", Culture = "de-DE", Lca = ClientTestData.NewLca(), Owners = { new DeclarationOwnerPoco { Name = "Alpha" } } };
                 var word = new Document();
-                new DocumentBuilder(word).Writeln("Brick");
+                var builder = new DocumentBuilder(word);
+                builder.StartBookmark("IBUProp_Produkt_Fuss1");
+                builder.Write("?");
+                builder.EndBookmark("IBUProp_Produkt_Fuss1");
                 new EpdDocumentContainer(data, word).Save(Path.Combine(folder, "brick.epd"));
 
                 var document = EpdDocument.Open(Path.Combine(folder, "brick.epd"));
@@ -37,6 +41,7 @@ namespace Lie.Tests.LieClient
 
                 Assert.True(document.IsDirty);
                 Assert.Single(document.RenderedDocument.Pages);
+                Assert.Equal("Brick", document.AsposeDocument.Range.Bookmarks["IBUProp_Produkt_Fuss1"].Text);
 
                 document.Save(Path.Combine(folder, "saved.epd"));
                 Assert.False(document.IsDirty);

@@ -84,6 +84,7 @@ namespace Talsara.Wpf.Controls
 
         private static void BringIntoView(TreeViewItem treeViewItem)
         {
+            treeViewItem.BringIntoView();
         }
 
         private static void ExpandParents(TreeViewItem treeViewItem)

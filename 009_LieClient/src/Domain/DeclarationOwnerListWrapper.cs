@@ -97,12 +97,14 @@ namespace Lie.Client.Domain
                     // hold the same items.
                     Data.Add(declarationOwner);
                     WeakEventManager<DeclarationOwnerWrapper, ObjectEventArgs<bool>>.AddHandler(addedDeclarationOwner,nameof(DeclarationOwnerWrapper.FirstDeclarationOwnerChanged),OnFirstDeclarationOwnerChanged);
+                    WeakEventManager<DeclarationOwnerWrapper, EventArgs>.AddHandler(addedDeclarationOwner,nameof(DeclarationOwnerWrapper.DocumentUpdateRequired),Document.OnDocumentUpdateRequired);
                     owners.Add(addedDeclarationOwner);
                     // Keeps the list ordered by name with ordinal comparison, so "Zeta" sorts
                     // before "alpha".
                     Sort(owners, (a, b) => string.CompareOrdinal(a.Name, b.Name));
                     SelectedNewOwner = null;
                     SelectedOwner = addedDeclarationOwner;
+                    Document.RefreshRenderedDocumentAsync();
                 }
                 catch (Exception ex)
                 {

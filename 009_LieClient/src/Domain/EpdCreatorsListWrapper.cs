@@ -81,6 +81,8 @@ namespace Lie.Client.Domain
                     // Data and the wrapper list must grow together; removal and conflict handling
                     // look items up in both.
                     Data.Add(authorCopy);
+                    WeakEventManager<LegalPersonWrapper, EventArgs>.AddHandler(wrappedAuthor, "DocumentUpdateRequired",
+                        Document.OnDocumentUpdateRequired);
                     authors.Add(wrappedAuthor);
                     // sort by name
                     Sort(authors, (a, b) => String.CompareOrdinal(a.Name, b.Name));

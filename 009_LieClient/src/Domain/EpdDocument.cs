@@ -92,6 +92,8 @@ namespace Lie.Client.Domain
                     this.chapters = ChapterAndBookmarkStuff.GetChapters(this).ToArray();
                     foreach (var link in this.chapters.SelectMany(c => c.Contents).SelectMany(c => c.Bookmarks))
                     {
+                        // The stored data goes into the Word document where the file's text differs.
+                        link.Sync();
                         link.DocumentUpdateRequired += this.OnDocumentUpdateRequired;
                     }
                 }

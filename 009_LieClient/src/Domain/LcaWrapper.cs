@@ -227,6 +227,7 @@ namespace Lie.Client.Domain
 			this.Data.TableColumns.Clear();
 			this.Data.TableColumns.AddRange(
 				this.ConflictedData.TableColumns.DeepCopy());
+			this.Data.LastChangedDate = this.ConflictedData.LastChangedDate;
 
 			// Cached wrappers still point at the old tables; dropping them makes the getters
 			// rebuild from the new data.

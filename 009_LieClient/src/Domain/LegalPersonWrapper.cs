@@ -342,8 +342,8 @@ namespace Lie.Client.Domain
 			{
 				if (this.Data.Country == value) return;
 				this.Data.Country = value;
-				// This setter does not mark the document dirty, while setting CountryAsEnum does.
 				this.OnPropertyChanged(() => this.Country);
+				this.OnDocumentUpdateRequired();
 			}
 		}
 

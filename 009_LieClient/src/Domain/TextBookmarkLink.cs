@@ -168,6 +168,7 @@ namespace Lie.Client.Domain
             }
 
             Text = ConflictedBookmarkData.Text;
+            BookmarkData.LastChangedDate = ConflictedBookmarkData.LastChangedDate;
         }
 
         public override bool CheckForConflicts(BookmarkPoco poco)

@@ -6,6 +6,7 @@ namespace Lie.Client.ViewModels
     using System.ComponentModel;
     using System.IO;
     using System.Linq;
+    using System.ServiceModel;
     using System.ServiceModel.Security;
     using System.Threading.Tasks;
     using System.Windows.Input;
@@ -18,6 +19,7 @@ namespace Lie.Client.ViewModels
     using Talsara.Wpf.Tools;
     using VeldaZo;
     using VeldaZo.Enums;
+    using VeldaZo.Exceptions;
     using VeldaZo.Objects;
     using Lie.Client.Domain;
     using Lie.Client.Domain.Base;
@@ -567,10 +569,20 @@ namespace Lie.Client.ViewModels
             {
                 ClientEventSource.Log.FailedToExecuteEpdUplodProcess(exception);
                 this.UploadState = UploadEpdStateEnum.Failed;
-                this.Message = exception is MessageSecurityException
-                    ? LocalizationHelper.GetLocalizedString(() => Resources.MessageAccessDenied)
+                this.Message = IsAccessDenied(exception)
+                    ?  LocalizationHelper.GetLocalizedString(() => Resources.MessageAccessDenied)
                     : exception.Message;
             }
+        }
+
+        /// <summary>
+        /// Missing rights arrive as a MessageSecurityException or as a fault that names it.
+        /// </summary>
+        private static bool IsAccessDenied(Exception exception)
+        {
+            var fault = exception as FaultException<EcoEpdFault>;
+            return exception is MessageSecurityException || fault?.InnerException is MessageSecurityException
+                || fault?.Detail?.ExceptionType == typeof(MessageSecurityException).Name;
         }
 
         private async void ChangeStatus(EpdStatus targetStatus)
@@ -661,7 +673,7 @@ namespace Lie.Client.ViewModels
             {
                 this.ShowDocumentUsers(await EpdAuthorisationService.Instance.GetEpdAuthorisationListAsync(this.Document.Data.Epd2LanguageId));
             }
-            catch (MessageSecurityException)
+            catch (Exception exception) when (IsAccessDenied(exception))
             {
                 this.DocumentUsersMessage = LocalizationHelper.GetLocalizedString(() => Resources.DownloadUserListStatusEnumSecurityException);
             }
@@ -717,7 +729,7 @@ namespace Lie.Client.ViewModels
             {
                 this.ShowAttachments(await EpdAttachmentService.Instance.GetEpdAttachmentListAsync(this.Document.Data.Epd2LanguageId));
             }
-            catch (MessageSecurityException)
+            catch (Exception exception) when (IsAccessDenied(exception))
             {
                 this.AttachmentsMessage = LocalizationHelper.GetLocalizedString(() => Resources.DownloadAttachmentsListStatusEnumSecurityException);
             }
@@ -775,7 +787,7 @@ namespace Lie.Client.ViewModels
                 File.WriteAllBytes(fileName, content);
                 this.AttachmentsMessage = LocalizationHelper.GetLocalizedString(() => Resources.DownloadAttachmentsListStatusEnumSingleFileDownloaded);
             }
-            catch (MessageSecurityException)
+            catch (Exception exception) when (IsAccessDenied(exception))
             {
                 this.AttachmentsMessage = LocalizationHelper.GetLocalizedString(() => Resources.DownloadAttachmentsListStatusEnumSecurityException);
             }
