@@ -570,7 +570,7 @@ namespace Lie.Client.ViewModels
                 ClientEventSource.Log.FailedToExecuteEpdUplodProcess(exception);
                 this.UploadState = UploadEpdStateEnum.Failed;
                 this.Message = IsAccessDenied(exception)
-                    ?  LocalizationHelper.GetLocalizedString(() => Resources.MessageAccessDenied)
+                    ? LocalizationHelper.GetLocalizedString(() => Resources.MessageAccessDenied)
                     : exception.Message;
             }
         }
