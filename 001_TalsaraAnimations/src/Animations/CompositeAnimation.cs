@@ -35,16 +35,17 @@ namespace Talsara.Animations.Animations
         }
 
         /// <summary>
-        /// Returns how far the point rotationCenter moves when rotated by angle about itself as
-        /// centre; the caller adds this delta to the position.
+        /// Returns how far the element centre must move so that the point rotationCenter, given
+        /// relative to it, stays fixed while the element turns by angle; the caller adds this
+        /// delta to the position.
         /// </summary>
         private static Vector GetPositionDeltaFromRotation(double angle, Vector rotationCenter)
         {
             //Rotate by angle on origin (0, 0)
-            var transform = new RotateTransform(angle, rotationCenter.X, rotationCenter.Y);
+            var transform = new RotateTransform(angle);
             var center = transform.Value.Transform(rotationCenter);
             //Get difference between rotation center and real rotation center
-            var delta = center - rotationCenter;
+            var delta = rotationCenter - center;
             return delta;
         }
 
@@ -181,7 +182,7 @@ namespace Talsara.Animations.Animations
                     // With a manipulation centre set, the element is shifted so the rotation
                     // appears to pivot around that point; a running translation is shifted the
                     // same way so it does not jump back.
-                    var delta = GetPositionDeltaFromRotation(value, transformOriginDelta.Value);
+                    var delta = GetPositionDeltaFromRotation(value - CurrentRotation, transformOriginDelta.Value);
                     if (animationTranslation != null)
                     {
                         animationTranslation.From += delta;
@@ -373,9 +374,9 @@ namespace Talsara.Animations.Animations
                 return;
 
 
+            AbortAnimationRotation();
             if (manipulationCenter != null)
                 transformOriginDelta = manipulationCenter;
-            AbortAnimationRotation();
             CurrentRotation = newRotation;
             transformOriginDelta = null;
             if (applyMatrix) ApplyMatrix();
@@ -430,9 +431,9 @@ namespace Talsara.Animations.Animations
             if (Math.Abs(CurrentScale - newScale) < 0.00001)
                 return;
 
+            AbortAnimationScale();
             if (manipulationCenter != null)
                 transformOriginDelta = manipulationCenter;
-            AbortAnimationScale();
             CurrentScale = newScale;
             transformOriginDelta = null;
             if (applyMatrix) ApplyMatrix();
