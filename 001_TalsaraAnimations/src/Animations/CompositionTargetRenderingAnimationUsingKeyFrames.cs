@@ -174,7 +174,7 @@ namespace Talsara.Animations.Animations
 
             // Completion is checked even when skipping to fill, so the next rendered frame ends
             // the animation and returns the last value.
-            if ((dMillisecondsSinceStart >= Duration.TotalMilliseconds))
+            if (skipToFill || (dMillisecondsSinceStart >= Duration.TotalMilliseconds))
             {
                 // The callback is copied before Reset clears it, and is invoked after Reset so it
                 // can start a new run without its state being wiped.
