@@ -609,7 +609,7 @@ namespace Talsara.Animations.Core
             if (rotation.HasValue)
                 valid |= animation.SetRotationAnimation(animation.CurrentRotation, rotation.Value, duration, easingFunction);
 
-            // If no component produced a valid animation, the composite's completion callback runs
+            // If no component produced a valid animation and the composite is not running, its completion callback runs
             // at once. That removes it from the cache and may fire the element's callbacks.
             StartAnimation(valid, animation);
         }
@@ -751,7 +751,7 @@ namespace Talsara.Animations.Core
         {
             if (valid)
                 StartAnimation(animation);
-            else if (animation.CompletedCallback != null)
+            else if (!animation.IsRunning && animation.CompletedCallback != null)
             {
                 animation.CompletedCallback();
                 // The callback is cleared after use so it runs at most once for this animation.
