@@ -47,35 +47,36 @@ namespace Talsara.Animations.Core
             LastFrameTime = currentTimeLocal - LastCurrentTimeLocal;
             LastCurrentTimeLocal = currentTimeLocal;
 
-            try
+            for (int i = 0; i < _compositionTargetRenderingCycleList.Count; i++)
             {
-                for (int i = 0; i < _compositionTargetRenderingCycleList.Count; i++)
+                var ctrc = _compositionTargetRenderingCycleList[i];
+                // Null entries can be registered; they are skipped but never removed.
+                if (ctrc != null)
                 {
-                    var ctrc = _compositionTargetRenderingCycleList[i];
-                    // Null entries can be registered; they are skipped but never removed.
-                    if (ctrc != null)
+                    if (ctrc.Disposed)
                     {
-                        if (ctrc.Disposed)
-                        {
-                            // Remove takes out the first matching entry, which here is the current
-                            // index i because that is the first occurrence reached. Decrementing i
-                            // makes the loop revisit the slot that the next item shifted into, so
-                            // no item is skipped.
-                            UnregisterCompositionTargetRenderingCycle(ctrc);
-                            --i;
-                        }
-                        else
+                        // Remove takes out the first matching entry, which here is the current
+                        // index i because that is the first occurrence reached. Decrementing i
+                        // makes the loop revisit the slot that the next item shifted into, so
+                        // no item is skipped.
+                        UnregisterCompositionTargetRenderingCycle(ctrc);
+                        --i;
+                    }
+                    else
+                    {
+                        try
                         {
                             ctrc.OnCompositionTargetRendering(currentTimeLocal, currentTimeUtc);
                         }
+                        catch (Exception ex)
+                        {
+                            if (UnitTestMode)
+                            {
+                                throw;
+                            }
+                            System.Diagnostics.Debug.WriteLine(ex);
+                        }
                     }
-                }
-            }
-            catch (Exception)
-            {
-                if (UnitTestMode)
-                {
-                    throw;
                 }
             }
         }
