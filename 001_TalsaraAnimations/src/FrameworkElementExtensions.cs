@@ -144,7 +144,7 @@ namespace Talsara.Animations
             // Converts a top-left position to the center-based one Animate expects by adding half
             // the scaled size. Example: position (10,20), size 100x50, scale 2 gives (110,70). A
             // null position stays null, because lifted vector arithmetic yields null.
-            Vector? realCenterBasedPosition = position + (realSize * (scale ?? Animator.GetScale(element))) / 2;
+            Vector? realCenterBasedPosition = position + (realSize * (scale ?? element.GetScale())) / 2;
             // Null duration is not resolved here; Animate substitutes DefaultAnimationTime. No
             // null check guards element, so a null element fails on the size read above instead of
             // raising ArgumentNullException.
