@@ -45,9 +45,9 @@ namespace Talsara.Animations.Tools
         {
             // guard clauses
             if (elements.Count < 1) yield break;
-            // An empty Rect (all zero) cannot hold a layout, so every element is returned with an
-            // invalid position instead.
-            if (area == default(Rect))
+            // An empty Rect (all zero) or an area with no height cannot hold a layout, so every
+            // element is returned with an invalid position instead.
+            if (area == default(Rect) || area.Height <= 0)
             {
                 foreach (var element in elements)
                     yield return ReturnInvalidPosition(element);
@@ -119,10 +119,10 @@ namespace Talsara.Animations.Tools
         public static PositionInTemplate GetPositionOfRightAlignedElement(Rect area, FrameworkElement element, double maxScale = double.MaxValue)
         {
             var position = GetCentralPositionsCentricVersion(area, new[] {element}, maxScale).Single();
-            // The centre X is doubled to reach the area's right edge (e.g. area Left 0, Width 200:
-            // centre 100 becomes 200), then half the element width is taken off so the element
-            // ends at that edge.
-            position.Position = new Vector(2*position.Position.X - position.Width/2, position.Y);
+            // The centre X is doubled and area.Left taken off to reach the area's right edge (e.g.
+            // area Left 0, Width 200: centre 100 becomes 200), then half the element width is
+            // taken off so the element ends at that edge.
+            position.Position = new Vector(2*position.Position.X - area.Left - position.Width/2, position.Y);
             return position;
         }
 
