@@ -217,7 +217,7 @@ namespace Talsara.Animations.Controls
             var size = (Size)args.NewValue;
 
             var attached = dependencyObject as FrameworkElement;
-            if (attached == null)
+            if (attached == null || size.IsEmpty)
             {
                 return;
             }
@@ -236,10 +236,13 @@ namespace Talsara.Animations.Controls
         private static void OnNewInstructions(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs args)
         {
             var trayControl = (TrayControl)dependencyObject;
-            // A null new value is passed straight on and throws ArgumentNullException. The
+            // A null new value clears the instructions without applying any. The
             // instructions are applied once straight away, before subscribing, so items already in
             // the collection are not applied twice.
-            trayControl.ExecuteInstructions((IEnumerable<TrayInstruction>)args.NewValue);
+            if (args.NewValue != null)
+            {
+                trayControl.ExecuteInstructions((IEnumerable<TrayInstruction>)args.NewValue);
+            }
 
             // The old collection is detached so that changes to it no longer move this control's
             // children.
@@ -267,8 +270,7 @@ namespace Talsara.Animations.Controls
             Vector parentSize, 
             TimeSpan? animationDuration)
         {
-            // Only Size.Empty leaves the child alone. The default of 0 by 0 is not empty, so it is
-            // scaled like any other value.
+            // Only Size.Empty, the default, leaves the child alone. Any other value is scaled.
             var size = (Size)child.GetValue(SizeProperty);
             if (size.IsEmpty)
             {
@@ -340,9 +342,17 @@ namespace Talsara.Animations.Controls
                 return;
             }
 
-            // The new items are applied from child 0 onward, whatever index they were added at in
-            // the collection.
-            this.ExecuteInstructions(e.NewItems.Cast<TrayInstruction>());
+            // Each new item is applied to the child at the index it was added at in the collection.
+            var index = e.NewStartingIndex;
+            foreach (TrayInstruction instruction in e.NewItems)
+            {
+                if (index >= 0 && index < this.Children.Count)
+                {
+                    this.ExecuteInstruction(this.GetVisualChild(index), instruction);
+                }
+
+                index++;
+            }
         }
 
         private void HandleSizeChanged(object sender, SizeChangedEventArgs e)
@@ -392,7 +402,7 @@ namespace Talsara.Animations.Controls
             "Size", 
             typeof(Size), 
             typeof(TrayControl), 
-            new PropertyMetadata(default(Size), OnAttachedSizePropertyChanged));
+            new PropertyMetadata(Size.Empty, OnAttachedSizePropertyChanged));
 
         #endregion
     }
