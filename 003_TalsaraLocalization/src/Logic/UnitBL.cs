@@ -131,10 +131,10 @@ namespace Talsara.Localization.Logic {
         /// <param name="meter">Length measured in meter.</param>
         public static string GetDisplayLength( double meter ) {
             var length = GetLocalizedLength( meter );
-            // Metric lengths are rounded to whole meters, e.g. 1.6 m shows as "2 m", while inches
+            // Both branches round to two decimals, e.g. 1.6 m shows as "1.60 m", and inches
             // keep two decimals.
             return CurrentUnitSystem == UnitSystem.Metric
-                       ? string.Format( "{0:F0} m", length )
+                       ? string.Format( "{0:F2} m", length )
                        : string.Format( "{0:F2} inch", length );
         }
 
