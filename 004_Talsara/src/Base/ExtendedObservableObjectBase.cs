@@ -158,7 +158,8 @@ namespace Talsara.Base
                 {
                     // Only managed cleanup clears the values. The base call below still runs to
                     // unsubscribe handlers and set Disposed.
-                    propertyValues.Clear();
+                    if (propertyValues != null)
+                        propertyValues.Clear();
                     this.dispatcher = null;
                 }
             }
