@@ -157,9 +157,11 @@ namespace Talsara.DataStructures
             {
                 return false;
             }
-            // Both sides are sorted with the default comparer, so T must be orderable. Duplicates
-            // count, so {1, 1, 2} is not equal to {1, 2} because the lengths differ.
-            return a.OrderBy(x => x).SequenceEqual(b.OrderBy(x => x));
+            // Each item of a is matched to and removed from a copy of b, so T need not be
+            // orderable. Duplicates count, so {1, 1, 2} is not equal to {1, 2} because the lengths differ.
+            if (a.Count != b.Count) return false;
+            var rest = new List<T>(b);
+            return a.All(x => rest.Remove(x));
         }
 
         /// <summary>
