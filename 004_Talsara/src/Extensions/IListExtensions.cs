@@ -150,16 +150,16 @@ namespace Talsara.Extensions
 				int intMinSubSetIndex = intersectedIndices.Min(m => m.SubSetIndex);
 				// Bei der ersten Gruppeställe ist nichts verschiebbar:
 				if (intMinSubSetIndex < 1) return;
-				// Positive moves take up to positions group members from the start of the group,
-				// never more than precede the first moved element, and put them behind the last
+				// Positive moves take up to positions group members directly before the first
+				// moved element, never more than precede it, and put them behind the last
 				// moved element.
-				var toShift = indices.Take(Math.Min(intMinSubSetIndex, positions)).ToArray();
+				var toShift = indices.Skip(intMinSubSetIndex - Math.Min(intMinSubSetIndex, positions)).Take(Math.Min(intMinSubSetIndex, positions)).ToArray();
 				int intMaxSetIndex = intersectedIndices.Max(m => m.SetIndex);
 				// Schneide dann die definierte Anzal an Liste aus der Ursprungsliste raus:
 				foreach (var item in toShift.OrderByDescending(e => e.SetIndex))
 					set.RemoveAt(item.SetIndex);
 				// Und setze die Elemente hinter der Gruppe ein:
-				foreach (var ind in toShift)
+				foreach (var ind in toShift.OrderByDescending(e => e.SetIndex))
 					set.Insert(intMaxSetIndex - toShift.Length + 1, ind.Element);
 				return;
 			}
