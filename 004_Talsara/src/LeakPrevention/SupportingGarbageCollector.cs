@@ -60,12 +60,14 @@ namespace Talsara.LeakPrevention
                 throw new ArgumentNullException("obj");
             }
 
-            Instance.weakObjects.Add(new WeakReference(obj));
+            lock (_lockObject)
+                Instance.weakObjects.Add(new WeakReference(obj));
         }
 
         private void CheckWeakObjects()
         {
             // Iterates a snapshot so entries can be removed from the list inside the loop.
+            lock (_lockObject)
             foreach (var weakReference in weakObjects.ToArray())
             {
                 // Collected targets are dropped without any Dispose call.
