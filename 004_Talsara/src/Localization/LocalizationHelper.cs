@@ -27,6 +27,14 @@ namespace Talsara.Localization
 
         private static readonly Dictionary<string, ResourceManager> _managers = new Dictionary<string, ResourceManager>();
 
+        private static bool IsManagerCached(string assemblyName)
+        {
+            lock (_lockObject)
+            {
+                return _managers.ContainsKey(assemblyName);
+            }
+        }
+
         public static event EventHandler<ObjectEventArgs<CultureInfo>> LocalizationChanged
         {
             add
@@ -100,7 +108,7 @@ namespace Talsara.Localization
 
             // Each key is resolved once. A later change to AssemblyName or DictionaryName does not
             // affect a key that is already cached.
-            if (!_managers.ContainsKey(assemblyName))
+            if (!IsManagerCached(assemblyName))
             {
                 lock (_lockObject)
                 {
@@ -146,11 +154,18 @@ namespace Talsara.Localization
                         }
 
                     }
+                    else
+                    {
+                        manager = _managers[assemblyName];
+                    }
                 }
             }
             else
             {
-                manager = _managers[assemblyName];
+                lock (_lockObject)
+                {
+                    manager = _managers[assemblyName];
+                }
             }
 
             if (manager != null)
