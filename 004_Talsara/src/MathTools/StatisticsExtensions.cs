@@ -356,12 +356,20 @@ namespace Talsara.MathTools
             List<T> modes = new List<T>();
             
             IEnumerable<T> leftover = source;
-            // Each pass removes every copy of the current mode and looks again, so the list
-            // collects every value that repeats, not only the most frequent ones, in order of
-            // falling frequency. For {1, 1, 1, 2, 2, 3} it returns {1, 2}. The loop stops once no
+            int topCount = 0;
+            // Each pass removes every copy of the current mode and looks again, and a mode less
+            // frequent than the first ends the search, so the list collects only the values tied
+            // for the highest frequency. For {1, 1, 1, 2, 2, 3} it returns {1}. The loop stops once no
             // value repeats or at most one item is left.
             for (T? mode = leftover.Mode(); mode.HasValue && leftover.Count() > 1; mode = leftover.Mode())
             {
+                int modeCount = leftover.Count((x) => x.Equals(mode.Value));
+                if (modeCount < topCount)
+                {
+                    break;
+                }
+
+                topCount = modeCount;
                 modes.Add(mode.Value);
                 // ToArray fixes the filtered set so the captured mode variable, which changes on
                 // the next pass, does not alter the earlier filters.
