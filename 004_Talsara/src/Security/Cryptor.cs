@@ -127,18 +127,25 @@ namespace Talsara.Security
 		{
 			FileStream fsIn = new FileStream(fileIn, FileMode.Open, FileAccess.Read);
 			FileStream fsOut = new FileStream(fileOut, FileMode.Create, FileAccess.Write);
-			var alg = CreateRijndael(password, salt);
-			var cs = new CryptoStream(fsOut, alg.CreateDecryptor(), CryptoStreamMode.Write);
-			var buf = new byte[4096];
-			int len;
-			do
+			try
 			{
-				len = fsIn.Read(buf, 0, 4096);
-				cs.Write(buf, 0, len);
+				var alg = CreateRijndael(password, salt);
+				var cs = new CryptoStream(fsOut, alg.CreateDecryptor(), CryptoStreamMode.Write);
+				var buf = new byte[4096];
+				int len;
+				do
+				{
+					len = fsIn.Read(buf, 0, 4096);
+					cs.Write(buf, 0, len);
+				}
+				while (len != 0);
+				cs.Close();
 			}
-			while (len != 0);
-			cs.Close();
-			fsIn.Close();
+			finally
+			{
+				fsIn.Close();
+				fsOut.Close();
+			}
 		}
 	}
 }
