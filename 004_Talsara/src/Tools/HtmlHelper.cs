@@ -22,7 +22,7 @@ namespace Talsara.Tools
 			}
 
 			var images = GetImages(htmlInput);
-			foreach (var image in images)
+			foreach (var image in images.Distinct())
 			{
 				var path = string.IsNullOrWhiteSpace(assetFolderPath) ? image.Key : $"{assetFolderPath}/{image.Key}";
 				// Replace changes every occurrence of the source text, including copies outside
@@ -40,9 +40,9 @@ namespace Talsara.Tools
 				return null;
 			}
 
-			// The lazy match stops at the first closing tag, and quoted runs are consumed whole.
+			// The lazy match stops at the first closing tag, and tags match regardless of case.
 			// Each removed block becomes a single space.
-			var result = Regex.Replace(htmlInput, "<script([^'\"]|\"[^\"]*\"|'[^']*')*?</script>", " ");
+			var result = Regex.Replace(htmlInput, "<script[\\s\\S]*?</script>", " ", RegexOptions.IgnoreCase);
 
 			return result;
 		}
