@@ -1,6 +1,7 @@
 using System;
 
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Talsara.Tools
 {
@@ -39,16 +40,16 @@ namespace Talsara.Tools
 
 		public static List<T> GetRandomElements<T>(IEnumerable<T> list, int count)
 		{
-			return GetRandomElements(list as IList<T>, count);
+			return GetRandomElements(list as IList<T> ?? list.ToList(), count);
 		}
 
 		/// <summary>
 		/// Draws until count distinct non-null elements are found. Nulls and repeats are drawn
-		/// again. Throws when count exceeds the list size.
+		/// again. Throws when count exceeds the number of distinct non-null elements.
 		/// </summary>
 		public static List<T> GetRandomElements<T>(IList<T> list, int count)
 		{
-			if (list.Count >= count)
+			if (list.Where(e => !Equals(e, null)).Distinct().Count() >= count)
 			{
 				lock (_lockObject)
 				{
