@@ -19,6 +19,8 @@ namespace Talsara.Tools
 		{
 		}
 
+		private bool _disposed;
+
 		#endregion
 
 		#region Methods
@@ -47,6 +49,9 @@ namespace Talsara.Tools
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
+			if (_disposed)
+				return;
+			_disposed = true;
 			Cancel();
 			base.Dispose(disposing);
 		}
