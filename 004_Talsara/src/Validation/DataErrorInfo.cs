@@ -56,9 +56,12 @@ namespace Talsara.Validation
 
         private static ValidationInfo GetValidationInfo(Type type)
         {
-            if (_cachedValidators.ContainsKey(type))
+            lock (_lockObject)
             {
-                return _cachedValidators[type];
+                if (_cachedValidators.ContainsKey(type))
+                {
+                    return _cachedValidators[type];
+                }
             }
 
             lock (_lockObject)
