@@ -60,7 +60,8 @@ namespace Talsara.Services
                 {
                     var task = oAction();
                     task.Wait();
-                    return (T)Convert.ChangeType(task.Result, typeof(T));
+                    object result = task.Result;
+                    return result is T ? (T)result : (T)Convert.ChangeType(result, typeof(T));
                 }
                 catch (Exception ex)
                 {
