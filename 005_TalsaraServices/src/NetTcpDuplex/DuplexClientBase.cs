@@ -147,7 +147,12 @@ namespace Talsara.Services.NetTcpDuplex
         protected override ServiceChannel<TCallbackInterface> GetChannelOfService<TCallbackInterface>(string serviceIdentifier)
         {
             TCallback callback;
-            if (clientCallbackDict.TryGetValue(serviceIdentifier, out callback))
+            bool found;
+            lock (clientCallbackDict)
+            {
+                found = clientCallbackDict.TryGetValue(serviceIdentifier, out callback);
+            }
+            if (found)
             {
                 return new ServiceChannel<TCallbackInterface>((TCallbackInterface)Convert.ChangeType(callback, typeof(TCallbackInterface)));
             }
