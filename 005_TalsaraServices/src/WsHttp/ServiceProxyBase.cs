@@ -77,6 +77,11 @@ namespace Talsara.Services.WsHttp {
         private static ChannelFactory<T> _factory;
 
         /// <summary>
+        /// Guards access to the shared channel factory.
+        /// </summary>
+        private static readonly object _factoryLock = new object();
+
+        /// <summary>
         /// Gets or sets the binding to use for the connection.
         /// </summary>
         /// <value>The binding to use for the connection.</value>
@@ -359,7 +364,7 @@ namespace Talsara.Services.WsHttp {
 
                         // This rebuilds the factory after a credential change and calls the hook
                         // again below.
-                        _factory = new ChannelFactory<T>(Binding, ServiceEndpoint);
+                        _factory = CreateFactory(Binding, ServiceEndpoint);
 
                         OnChannelFactoryCreated(_factory.Endpoint.Contract.Operations);
                         isFactoryRefreshed = true;
@@ -377,6 +382,15 @@ namespace Talsara.Services.WsHttp {
             }
 
             return _factory;
+        }
+
+        /// <summary>
+        /// Creates a channel from the shared factory while holding the factory lock.
+        /// </summary>
+        private T CreateService(string userName, string password) {
+            lock (_factoryLock) {
+                return GetFactory(userName, password).CreateChannel();
+            }
         }
 
         /// <summary>
@@ -441,14 +455,14 @@ namespace Talsara.Services.WsHttp {
         private Tuple<TResult, Exception> RunInternal<TResult>(ServiceMethod<TResult> serviceCall, string userName, string password, bool passCredentialsInHeader, Version passVersion) {
             // A new channel is created for every call and closed in the finally block. Channels
             // are never reused between calls.
-            var service = GetFactory(userName, password).CreateChannel();
+            var service = CreateService(userName, password);
 
             TResult result = default(TResult);
             Exception error = null;
             try {
                 // The scope attaches outgoing headers to calls made on this channel. The headers
-                // are written once inside it, and every retry below runs in the same scope, so
-                // each attempt carries them.
+                // are written once inside it, and a retry on a replaced channel writes them again
+                // in its own scope, so each attempt carries them.
                 using (new OperationContextScope((IContextChannel)service)) {
                     if (passCredentialsInHeader) {
                         OperationContextExtensions.WriteCredentialsToHeader(userName, password);
@@ -458,8 +472,26 @@ namespace Talsara.Services.WsHttp {
                         OperationContextExtensions.WriteVersionToHeader(passVersion);
                     }
 
-                    // All attempts use the same channel instance.
-                    Func<TResult> executeServiceCall = () => serviceCall(service);
+                    // A faulted channel is replaced by a new one before the next attempt.
+                    Func<TResult> executeServiceCall = () => {
+                        if (((ICommunicationObject)service).State != CommunicationState.Faulted) {
+                            return serviceCall(service);
+                        }
+
+                        ((ICommunicationObject)service).Abort();
+                        service = CreateService(userName, password);
+                        using (new OperationContextScope((IContextChannel)service)) {
+                            if (passCredentialsInHeader) {
+                                OperationContextExtensions.WriteCredentialsToHeader(userName, password);
+                            }
+
+                            if (passVersion != null) {
+                                OperationContextExtensions.WriteVersionToHeader(passVersion);
+                            }
+
+                            return serviceCall(service);
+                        }
+                    };
                     result = DoTryXTimes(executeServiceCall, 0);
                 }
             } catch (FaultException ex) {
@@ -503,7 +535,7 @@ namespace Talsara.Services.WsHttp {
         /// <returns><see cref="Task"/></returns>
         /// <exception cref="System.Exception"></exception>
         private Exception RunInternal(ServiceMethod serviceCall, string userName, string password, bool passCredentialsInHeader, Version passVersion) {
-            var service = GetFactory(userName, password).CreateChannel();
+            var service = CreateService(userName, password);
 
             Exception error = null;
             try {
