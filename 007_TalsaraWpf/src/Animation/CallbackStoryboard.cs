@@ -102,12 +102,20 @@ namespace Talsara.Wpf.Animation
         /// Der Callback der beim Completion Event zusätzlich aufgerufen wird.
         /// </param>
         public CallbackStoryboard(string strStoryboardResource, Action completeCallback) :
-            this(Application.Current.FindResource(strStoryboardResource) as Storyboard)
+            this(CloneResource(Application.Current.FindResource(strStoryboardResource) as Storyboard))
         {
             CompleteCallback = completeCallback;
         }
 
         #endregion
+
+        /// <summary>
+        /// Returns a private copy of a shared resource storyboard, so handlers are attached per instance.
+        /// </summary>
+        private static Storyboard CloneResource(Storyboard storyboard)
+        {
+            return storyboard != null ? storyboard.Clone() : null;
+        }
 
         #region Properties.
 
