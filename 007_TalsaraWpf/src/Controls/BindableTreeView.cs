@@ -257,6 +257,7 @@ namespace Talsara.Wpf.Controls
             {
                 item.IsSelected = true;
                 item.IsSelected = false;
+                SetValue(SelectedTreeItemProperty, null);
             }
         }
     }
