@@ -245,18 +245,17 @@ namespace Talsara.Wpf.Converter
                 parameterResult = (int)parameterResult;
             }
 
-            double firstParam = ParamIsFirst ? parameterResult : valueLocal;
-            double secondParam = ParamIsFirst ? valueLocal : parameterResult;
+            double firstParam = valueLocal;
+            double secondParam = parameterResult;
 
             double result = 0;
             switch (Operation)
             {
-                // Each case applies the inverse operation. With ParamIsFirst the order makes the
-                // inverse differ from the forward formula, so reverse subtraction does not
-                // round-trip exactly.
+                // Each case applies the inverse operation. With ParamIsFirst, SUB and DIV take the
+                // parameter as the left operand of the inverse.
                 case Operator.ADD: result = firstParam - secondParam;
                     break;
-                case Operator.SUB: result = firstParam + secondParam;
+                case Operator.SUB: result = ParamIsFirst ? secondParam - firstParam : firstParam + secondParam;
                     break;
                 case Operator.MUL:
                     // MUL is inverted by division, so a zero operand cannot be inverted and the
@@ -270,7 +269,19 @@ namespace Talsara.Wpf.Converter
                         return Binding.DoNothing;
                     }
                     break;
-                case Operator.DIV: result = firstParam * secondParam;
+                case Operator.DIV:
+                    if (!ParamIsFirst)
+                    {
+                        result = firstParam * secondParam;
+                    }
+                    else if (firstParam != 0)
+                    {
+                        result = secondParam / firstParam;
+                    }
+                    else
+                    {
+                        return Binding.DoNothing;
+                    }
                     break;
             }
 
