@@ -120,9 +120,21 @@ namespace Talsara.Wpf.Converter
             // Now that we have the Type we use it to parse the string into it and get back an Object that holds the Enum that we could cast to our Type. We use Enum.Parse to do this.
             if (type != null)
             {
-                // Enum.Parse throws when strValue is not a member name or number, including when
-                // the value was null and became the empty string.
-                var variableType = Enum.Parse(type, strValue);
+                // A strValue that is not a member name or number, including the empty string a
+                // null value became, gives the inequality result.
+                object variableType;
+                try
+                {
+                    variableType = Enum.Parse(type, strValue);
+                }
+                catch (ArgumentException)
+                {
+                    return this.Inequality;
+                }
+                catch (OverflowException)
+                {
+                    return this.Inequality;
+                }
 
                 // Several members can be given as a list separated by semicolons, commas or pipes;
                 // each must parse and is matched case-sensitively.
