@@ -193,8 +193,8 @@ namespace Talsara.Wpf.Converter
             }
             else
             {
-                // Exactly one null operand gives false for every operator, NotEquals included.
-                isEquals = false;
+                // Exactly one null operand gives false for every operator except NotEquals.
+                isEquals = this.m_eOperator == Operator.NotEquals;
             }
 
             // ResultType lets a string result from XAML, such as "Visible", become a typed value.
