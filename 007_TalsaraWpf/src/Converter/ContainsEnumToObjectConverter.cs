@@ -119,9 +119,9 @@ namespace Talsara.Wpf.Converter
 
             if (value != null)
             {
-                // A string is also IEnumerable, so a string value is parsed one character at a
-                // time and not as a whole name.
-                if (value is IEnumerable enumerable)
+                // A string is also IEnumerable, but a string value is parsed as a whole name and
+                // not one character at a time.
+                if (value is IEnumerable enumerable && !(value is string))
                 {
                     var enumer = enumerable.GetEnumerator();
                     while (enumer.MoveNext())
@@ -192,9 +192,20 @@ namespace Talsara.Wpf.Converter
                     currentValue = current.ToString();
                 }
                 // Enum.Parse throws on an unknown name and on the empty string that is used for
-                // null, so a null item or a name that does not exist throws here.
-                object compareValue = Enum.Parse(enumType, currentValue);
-                return compareValue;
+                // null, so a null item or a name that does not exist is left out like an
+                // unresolved type.
+                try
+                {
+                    return Enum.Parse(enumType, currentValue);
+                }
+                catch (ArgumentException)
+                {
+                    return null;
+                }
+                catch (OverflowException)
+                {
+                    return null;
+                }
             }
 
             return null;
