@@ -120,14 +120,13 @@ namespace Talsara.Wpf.Converter
             {
                 if (oType == typeof(short) || oType == typeof(int) || oType == typeof(long))
                 {
-                    // Null gives a boxed int 0 even for short and long, and a boxed double for
-                    // float and decimal, so the runtime type can differ from the type asked for.
-                    return 0;
+                    // Null gives a boxed zero of the requested numeric type.
+                    return Convert.ChangeType(0, oType, CultureInfo.InvariantCulture);
                 }
 
                 if (oType == typeof(double) || oType == typeof(float) || oType == typeof(decimal))
                 {
-                    return 0.0;
+                    return Convert.ChangeType(0.0, oType, CultureInfo.InvariantCulture);
                 }
 
                 if (oType == typeof(bool))
