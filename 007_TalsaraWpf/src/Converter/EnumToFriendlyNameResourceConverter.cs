@@ -31,7 +31,12 @@ namespace Talsara.Wpf.Converter
         /// </returns>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A null value throws here; there is no null guard.
+            // A null value yields null, so the target uses its null value.
+            if (value == null)
+            {
+                return null;
+            }
+
             FieldInfo fieldInfo = value.GetType().GetField(value.ToString());
             if (fieldInfo != null)
             {
