@@ -40,7 +40,7 @@ namespace Talsara.Wpf.Converter
             string strValue = value as string;
             if (string.IsNullOrEmpty(strValue))
             {
-                return Binding.DoNothing;
+                return value == null || value is string ? strValue : Binding.DoNothing;
             }
 
             if (this.TrimText)
