@@ -19,7 +19,7 @@ namespace Talsara.Wpf.Converter
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value == null)
+            if (value == null && Mode != OperationMode.IsNull && Mode != OperationMode.IsNotNull)
             {
                 return null;
             }
