@@ -49,9 +49,8 @@ namespace Talsara.Wpf.Converter
 
                 if (targetType == typeof(double))
                 {
-                    // Parsing uses CurrentUICulture, which can differ from the CurrentCulture used
-                    // for formatting.
-                    if (double.TryParse(tmp, NumberStyles.Float, CultureInfo.CurrentUICulture, out var vdouble))
+                    // Parsing uses CurrentCulture, the same culture used for formatting.
+                    if (double.TryParse(tmp, NumberStyles.Float, CultureInfo.CurrentCulture, out var vdouble))
                     {
                         return vdouble;
                     }
@@ -63,7 +62,7 @@ namespace Talsara.Wpf.Converter
                 if (targetType == typeof(double?))
                 {
 
-                    if (double.TryParse(tmp, NumberStyles.Float, CultureInfo.CurrentUICulture, out var vdouble))
+                    if (double.TryParse(tmp, NumberStyles.Float, CultureInfo.CurrentCulture, out var vdouble))
                     {
                         return vdouble;
                     }
@@ -76,8 +75,8 @@ namespace Talsara.Wpf.Converter
                 }
                 if (targetType == typeof(uint))
                 {
-                    // A uint target gets an int result, and negative input parses here.
-                    if (int.TryParse(tmp, NumberStyles.Float, CultureInfo.CurrentUICulture, out var vint))
+                    // A uint target gets a uint result; negative input does not parse.
+                    if (uint.TryParse(tmp, NumberStyles.Float, CultureInfo.CurrentCulture, out var vint))
                     {
                         return vint;
                     }
