@@ -31,18 +31,15 @@ namespace Talsara.Wpf
 			if (string.IsNullOrEmpty(propertyName))
 				throw new ArgumentNullException("propertyName");
 
-			// Double-checked insertion so each type is reflected only once. Reads happen outside
+			// Each type is reflected only once. Reads and writes both happen inside
 			// the lock.
-			if (!_dict.ContainsKey(type))
+			string[] list;
+			lock (_lockObject)
 			{
-				lock (_lockObject)
-				{
-					if (!_dict.ContainsKey(type))
-						_dict.Add(type, GetBlacklistForType(type));
-				}
+				if (!_dict.ContainsKey(type))
+					_dict.Add(type, GetBlacklistForType(type));
+				list = _dict[type];
 			}
-
-			var list = _dict[type];
 
 			if (list == null)
 			{
