@@ -77,6 +77,7 @@ namespace Talsara.Wpf.Tools
                        .ContinueWith(t =>
                                          {
                                              cancelTokenSource.Dispose();
+                                             staTaskScheduler.Dispose();
                                              // t.Result rethrows a fault of the import wrapped in
                                              // an AggregateException.
                                              return t.Result;
@@ -128,7 +129,7 @@ namespace Talsara.Wpf.Tools
             {
                 // System.Drawing reports unsupported or invalid image files as
                 // OutOfMemoryException.
-                System.Drawing.Image.FromFile(filename);
+                using (System.Drawing.Image.FromFile(filename)) { }
             }
             catch (OutOfMemoryException)
             {
