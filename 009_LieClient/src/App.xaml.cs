@@ -92,7 +92,13 @@ namespace Lie.Client
         {
             // Each newly loaded assembly starts a fresh walk of its references with its own
             // visited set.
-            ForceLoadAll(args.LoadedAssembly);
+            try
+            {
+                ForceLoadAll(args.LoadedAssembly);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private void CurrentDomainUnhandledException(object sender, UnhandledExceptionEventArgs e)
