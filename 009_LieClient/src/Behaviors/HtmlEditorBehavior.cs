@@ -211,7 +211,7 @@ namespace Lie.Client.Behaviors
                         var extension = Path.GetExtension(originalFile);
                         // Keeps the source file's own extension in place of .png, so a dropped
                         // file is copied as-is.
-                        var fileTmp = Path.ChangeExtension(newImageUri.AbsolutePath, extension);
+                        var fileTmp = Path.ChangeExtension(newImageUri.LocalPath, extension);
                         File.Copy(originalFile, fileTmp);
 
                         return new Uri(fileTmp, UriKind.Absolute);
@@ -220,7 +220,7 @@ namespace Lie.Client.Behaviors
 
                 if (Clipboard.ContainsImage())
                 {
-                    ImageHelper.SaveClipboardImageToFile(newImageUri.AbsolutePath);
+                    ImageHelper.SaveClipboardImageToFile(newImageUri.LocalPath);
                     return newImageUri;
                 }
             }
@@ -269,9 +269,9 @@ namespace Lie.Client.Behaviors
             }
 
             string firstPart = fullHtml.Substring(0, caretPosition);
-            // caretPosition plus htmlLength can still exceed fullHtml.Length, and then Substring
-            // throws.
-            string secondPart = fullHtml.Substring(caretPosition + htmlLength);
+            // caretPosition plus htmlLength can still exceed fullHtml.Length, so the start is
+            // clamped to the end.
+            string secondPart = fullHtml.Substring(Math.Min(caretPosition + htmlLength, fullHtml.Length));
             // The wide image gets twice the width of the narrow one: 748 against 374 pixels.
             var imageString = $"<img src=\"{tmpImage.AbsolutePath}\" class=\"{(isWideImage ? "imagewide" : "imagenarrow")}\" width=\"{(isWideImage ? 748 : 374)}\"/>";
 
@@ -343,8 +343,9 @@ namespace Lie.Client.Behaviors
             Regex regex = new Regex("<[^>]+>|&[^;]+;");
             var spaceToAdd = 0;
             bool matchFound;
-            // Each pass removes the first remaining match, so later matches shift left and their
-            // index compares directly against the plain-text selectionIndex.
+            // Each pass removes the first remaining match, leaving one character for an entity, so
+            // later matches shift left and their index compares directly against the plain-text
+            // selectionIndex.
             do
             {
                 matchFound = false;
@@ -367,7 +368,7 @@ namespace Lie.Client.Behaviors
                         // length.
                         spaceToAdd += htmlTagLength;
                     }
-                    htmlCode = htmlCode.Substring(0, htmlTagStartIndexInHtml) + htmlCode.Substring(htmlTagStartIndexInHtml + htmlTagLength);
+                    htmlCode = htmlCode.Substring(0, htmlTagStartIndexInHtml) + (htmlTag.Value.StartsWith("&", StringComparison.OrdinalIgnoreCase) ? " " : string.Empty) + htmlCode.Substring(htmlTagStartIndexInHtml + htmlTagLength);
                     if (htmlTag.Value.StartsWith("&", StringComparison.OrdinalIgnoreCase))
                     {
                         // Example: with "a&amp;b" and selectionIndex 2, the entity adds 5 then
