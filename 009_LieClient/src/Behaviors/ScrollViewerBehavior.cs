@@ -86,7 +86,7 @@ namespace Lie.Client.Behaviors
                 return;
 
             var itemHeight = GetItemHeight(scrollviewer);
-            if (!itemHeight.HasValue)
+            if (!itemHeight.HasValue || itemHeight.Value == 0.0)
                 return;
 
             // Writes the item count back, for example 100 px / 40 px = 2.5. This re-enters
