@@ -221,6 +221,11 @@ namespace Lie.Client.Controls
             editor.Dispatcher.Invoke(
                 () =>
                 {
+                    if (!ReferenceEquals(Editor, editor))
+                    {
+                        return;
+                    }
+
                     // The Html property of this wrapper is bound two-way to the editor body. With
                     // a Delay of 500, edits reach Html 500 ms after the last change. For example,
                     // continuous typing that stops at t = 2.0 s updates Html at about t = 2.5 s.
