@@ -304,7 +304,7 @@ namespace Lie.Client.Domain
             foreach (var author in Document.Data.Authors)
             {
                 var logo = author.Logo;
-                if (string.IsNullOrWhiteSpace(logo)) continue;
+                if (string.IsNullOrWhiteSpace(logo) || string.IsNullOrWhiteSpace(AssetFolder)) continue;
                 // Logos of the server version are expected to already sit in AssetFolder, and are
                 // registered as document assets by file name.
                 var logoSrc = Path.Combine(AssetFolder, logo);
