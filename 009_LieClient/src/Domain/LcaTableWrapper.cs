@@ -46,8 +46,9 @@ namespace Lie.Client.Domain
                         {
                             // The array is fully built before it is assigned, so other threads see
                             // either null or the complete array.
-                            rows =
-                                Data.Rows.Select(
+                            rows = Data == null
+                                ? new LcaTableRowWrapper[0]
+                                : Data.Rows.Select(
                                     r => new LcaTableRowWrapper(r, LcaTablePoco.GetCells(Data, r, columnCount)))
                                     .ToArray();
                             foreach (var it in rows)
