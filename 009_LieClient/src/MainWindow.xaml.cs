@@ -256,14 +256,18 @@ namespace Lie.Client
                 {
                     // The dialog is still appearing, so it is polled every 100 ms until visible
                     // and then closed.
+                    var dialog = this.CurrentOverlayDialog;
                     await Task.Factory.StartNew(() =>
                     {
-                        while (!DispatcherExtensions.DispatcherInvoke(() => this.CurrentOverlayDialog.IsVisible))
+                        while (DispatcherExtensions.DispatcherInvoke(() => this.CurrentOverlayDialog == dialog && !dialog.IsVisible))
                         {
                             Thread.Sleep(100);
                         }
-                        DispatcherExtensions.DispatcherInvoke(() => this.CloseCurrentOverlay());
                     });
+                    if (this.CurrentOverlayDialog == dialog)
+                    {
+                        await this.CloseCurrentOverlay();
+                    }
                 }
             });
             // Afterwards the most recent pending request, if any, is displayed.
