@@ -67,9 +67,12 @@ namespace Lie.Client.TalsaraFuture
         private static ValidationInfo_Future GetValidationInfo(Type type)
         {
             // use cache to lazy load type specific validator
-            if (_cachedValidators.ContainsKey(type))
+            lock (_lockObject)
             {
-                return _cachedValidators[type];
+                if (_cachedValidators.ContainsKey(type))
+                {
+                    return _cachedValidators[type];
+                }
             }
 
             lock (_lockObject)
