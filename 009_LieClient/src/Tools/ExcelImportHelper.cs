@@ -47,7 +47,7 @@ namespace Lie.Client.Tools
         throw new InvalidOperationException(!string.IsNullOrWhiteSpace(ex.Message) ? ex.Message : "Error during processing! Please check your entries and note the format of the Excel spreadsheet.");
       }
 
-      const NumberStyles styles = NumberStyles.Number;
+      const NumberStyles styles = NumberStyles.Number | NumberStyles.AllowExponent;
       // The current culture is used both for formatting numeric cells and for parsing text cells.
       // This keeps the two paths consistent on decimal separators.
       var culture = CultureInfo.CurrentCulture;
