@@ -174,7 +174,17 @@ namespace Lie.Client.ViewModels
     {
       // Runs on a worker thread, so the service call does not block the UI; the property setters
       // and close request are then raised from that thread.
-      Task.Run(() => { AddUser(); });
+      Task.Run(() =>
+      {
+        try
+        {
+          AddUser();
+        }
+        catch (Exception ex)
+        {
+          ErrorMessage = ex.Message;
+        }
+      });
     }
 
         #endregion Protected methods
