@@ -12,6 +12,7 @@ namespace Aspose.Words
 {
     public enum NodeType
     {
+        Any,
         Document,
         Section,
         Body,
@@ -224,7 +225,7 @@ namespace Aspose.Words
 
         public Node this[int index] => Items[index];
 
-        private List<Node> Items => (isDeep ? owner.Descendants() : owner.children).Where(n => nodeType == null || n.NodeType == nodeType).ToList();
+        private List<Node> Items => (isDeep ? owner.Descendants() : owner.children).Where(n => nodeType == null || nodeType == NodeType.Any || n.NodeType == nodeType).ToList();
 
         public void Add(Node node)
         {

@@ -59,6 +59,17 @@ namespace Lie.Legacy.Extensions
                         // Nodes already removed together with a removed parent are skipped.
                         if (node.ParentNode != null)
                         {
+                            CompositeNode composite = node as CompositeNode;
+                            if (composite != null)
+                            {
+                                foreach (Node nested in composite.GetChildNodes(NodeType.Any, true).Cast<Node>().ToList())
+                                {
+                                    if (nested.NodeType == NodeType.BookmarkStart || nested.NodeType == NodeType.BookmarkEnd)
+                                    {
+                                        bookmark.BookmarkStart.ParentNode.AppendChild(nested);
+                                    }
+                                }
+                            }
                             node.Remove();
                         }
                         break;
