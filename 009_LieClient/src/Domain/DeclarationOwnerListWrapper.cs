@@ -330,7 +330,7 @@ namespace Lie.Client.Domain
             foreach (var owner in Document.Data.Owners)
             {
                 string logoName = owner.Logo;
-                if (!string.IsNullOrWhiteSpace(logoName))
+                if (!string.IsNullOrWhiteSpace(logoName) && !string.IsNullOrWhiteSpace(AssetFolder))
                 {
                     string logoUrl = Path.Combine(AssetFolder,logoName);
                     // Each owner logo is registered from the asset folder so the document
