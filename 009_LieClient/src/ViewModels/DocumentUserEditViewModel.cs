@@ -109,7 +109,17 @@ namespace Lie.Client.ViewModels
 
     protected override void OkCommandExecute()
     {
-      Task.Run(() => { SaveUser(); });
+      Task.Run(() =>
+      {
+        try
+        {
+          SaveUser();
+        }
+        catch (Exception ex)
+        {
+          ErrorMessage = ex.Message;
+        }
+      });
     }
 
     #endregion Protected methods
