@@ -63,8 +63,15 @@ namespace Talsara.Services.NetTcp
 			{
 				if (_channelFactory.TryGetValue(hostName, out shlyuzClientChannelFactory))
 				{
-					shlyuzClientChannelFactory.Close();
 					_channelFactory.Remove(hostName);
+					if (shlyuzClientChannelFactory.State == CommunicationState.Faulted)
+					{
+						shlyuzClientChannelFactory.Abort();
+					}
+					else
+					{
+						shlyuzClientChannelFactory.Close();
+					}
 				}
 			}
 		}
