@@ -268,6 +268,30 @@ namespace Lie.Tests.LieLegacy
         }
 
         [Fact]
+        public void ClearingABookmarkKeepsTheBookmarksInsideItInOrder()
+        {
+            var document = new Document();
+            var builder = new DocumentBuilder(document);
+            builder.StartBookmark("EPDEdit_Outer");
+            builder.Write("a");
+            builder.StartBookmark("EPDEdit_Inner");
+            builder.Writeln();
+            builder.Write("c");
+            builder.EndBookmark("EPDEdit_Inner");
+            builder.Writeln(" d");
+            builder.Write("e");
+            builder.EndBookmark("EPDEdit_Outer");
+            builder.Writeln(" after");
+
+            document.Range.Bookmarks["EPDEdit_Outer"].ClearContent();
+
+            Bookmark inner = document.Range.Bookmarks["EPDEdit_Inner"];
+            Assert.NotNull(inner.BookmarkEnd);
+            Assert.Equal("", inner.Text);
+            Assert.Equal("", Text(document, "EPDEdit_Outer"));
+        }
+
+        [Fact]
         public void GetContentOfABookmarkWithoutEndIsEmpty()
         {
             var document = new Document();
