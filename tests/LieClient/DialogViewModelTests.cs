@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using Lie.Client.ViewModels;
+using VeldaZo.Enums;
 using Xunit;
 
 namespace Lie.Tests.LieClient
@@ -46,6 +47,29 @@ namespace Lie.Tests.LieClient
 
             dialog.OkCommand.Execute(null);
             await AssertBecomes("Please search for the e-mail address first.", () => dialog.ErrorMessage);
+        }
+
+        [Fact]
+        public async Task TheUserDialogShowsAnErrorWhenTheAddCallFails()
+        {
+            ClientTestData.UseClientResources();
+            var dialog = new DocumentUserAddViewModel
+            {
+                Email = "anna@velda.example",
+                ShowInputFields = true,
+                EpdRole = EpdRoleType.Editor,
+                SalutationSelection = GenderType.Female,
+                Firstname = "Anna",
+                Lastname = "Berg",
+                LanguageCodeSelection = "de-de"
+            };
+
+            dialog.OkCommand.Execute(null);
+            for (var waited = 0; waited < 10000 && string.IsNullOrEmpty(dialog.ErrorMessage); waited += 20)
+            {
+                await Task.Delay(20);
+            }
+            Assert.False(string.IsNullOrEmpty(dialog.ErrorMessage));
         }
 
         private static async Task AssertBecomes(string expected, Func<string> actual)

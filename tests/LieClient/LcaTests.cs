@@ -58,7 +58,16 @@ namespace Lie.Tests.LieClient
                 {
                     sheetRow.CreateCell(1).SetCellValue("x");
                 }
-                sheetRow.CreateCell(ExcelColumn(lca, LcaColumn.D)).SetCellValue(i * 1.5);
+                // A small value can come as text in exponent notation.
+                var cell = sheetRow.CreateCell(ExcelColumn(lca, LcaColumn.D));
+                if (i == 2)
+                {
+                    cell.SetCellValue("3E-05");
+                }
+                else
+                {
+                    cell.SetCellValue(i * 1.5);
+                }
             });
             try
             {
@@ -72,6 +81,7 @@ namespace Lie.Tests.LieClient
             Assert.True(lca.Tables[0].Rows[0].ShowExponential);
             Assert.False(lca.Tables[0].Rows[1].ShowExponential);
             Assert.Equal(4.5, ClientTestData.ValueOf(lca, 3, LcaColumn.D));
+            Assert.Equal(3E-05, ClientTestData.ValueOf(lca, 2, LcaColumn.D));
             Assert.Null(ClientTestData.ValueOf(lca, 3, LcaColumn.B1));
             // The first data column is empty, so A1 to A3 are shown along with the one filled.
             Assert.Equal(new[] { "A1", "A2", "A3", "D" }, lca.TableColumns.Where(c => c.IsVisible).Select(c => c.Name).OrderBy(n => n).ToArray());

@@ -34,6 +34,17 @@ namespace Lie.Tests.TalsaraAnimations
             }
         }
 
+        private sealed class ThrowingCycle : ICompositionTargetRenderingCycle
+        {
+            public bool Disposed { get; set; }
+            public void Dispose() { Disposed = true; }
+
+            public void OnCompositionTargetRendering(DateTime renderingTimeLocal, DateTime renderingTimeUtc)
+            {
+                throw new InvalidOperationException();
+            }
+        }
+
         private static void Pump(double milliseconds)
         {
             var now = Start.AddMilliseconds(milliseconds);
@@ -68,6 +79,30 @@ namespace Lie.Tests.TalsaraAnimations
             Assert.Equal(1, started);
             Assert.Equal(1, completed);
             Assert.True(board.Disposed && delayed.Disposed);
+        }
+
+        [Fact]
+        public void AHandlerThatThrowsDoesNotKeepTheLaterOnesFromTheirFrames()
+        {
+            var thrower = new ThrowingCycle();
+            CompositionTargetRenderingCycleController.RegisterCompositionTargetRenderingCycle(thrower);
+            var animation = new RecordingAnimation { Duration = TimeSpan.FromMilliseconds(50) };
+            var board = new CompositionTargetRenderingStoryboard();
+            board.AddAnimation(animation);
+            board.Begin(Start);
+            CompositionTargetRenderingCycleController.UnitTestMode = false;
+            try
+            {
+                Pump(0);
+                Pump(50);
+            }
+            finally
+            {
+                thrower.Dispose();
+                CompositionTargetRenderingCycleController.UnitTestMode = true;
+            }
+
+            Assert.Equal(new[] { 0d, 50d }, animation.Frames);
         }
 
         [Fact]
