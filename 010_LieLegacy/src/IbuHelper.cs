@@ -190,23 +190,23 @@ namespace Lie.Legacy
                     }
 
                     // Get Reference-Table to copy from.
-                    Row referenceTable = rows[0];
+                    Row referenceRow = rows[0];
                     // The first three cells are the short label, the long label and the unit.
                     // Value cells follow them.
-                    if( referenceTable.Cells.Count < 3 )
+                    if( referenceRow.Cells.Count < 3 )
                     {
                         throw new CorruptedTemplateException( "Es gibt weniger als drei LCA Columns!", null );
                     }
 
                     // Fix widths of the label and unit columns so later columns can share the remaining width.
-                    referenceTable.Cells[0].CellFormat.Width = 35.00;
-                    referenceTable.Cells[0].CellFormat.PreferredWidth = PreferredWidth.FromPoints( 35.00 );
+                    referenceRow.Cells[0].CellFormat.Width = 35.00;
+                    referenceRow.Cells[0].CellFormat.PreferredWidth = PreferredWidth.FromPoints( 35.00 );
 
-                    referenceTable.Cells[1].CellFormat.Width = 200.00;
-                    referenceTable.Cells[1].CellFormat.PreferredWidth = PreferredWidth.FromPoints( 200.00 );
+                    referenceRow.Cells[1].CellFormat.Width = 200.00;
+                    referenceRow.Cells[1].CellFormat.PreferredWidth = PreferredWidth.FromPoints( 200.00 );
 
-                    referenceTable.Cells[2].CellFormat.Width = 60.00;
-                    referenceTable.Cells[2].CellFormat.PreferredWidth = PreferredWidth.FromPoints( 60.00 );
+                    referenceRow.Cells[2].CellFormat.Width = 60.00;
+                    referenceRow.Cells[2].CellFormat.PreferredWidth = PreferredWidth.FromPoints( 60.00 );
 
                     DocumentBuilder docBuilder = new DocumentBuilder( document );
 
@@ -241,12 +241,12 @@ namespace Lie.Legacy
                     }
 
                     // Calculate total section width and available width for visible columns
-                    PageSetup pageSetup = ( ( Section )referenceTable.GetAncestor( NodeType.Section ) ).PageSetup;
+                    PageSetup pageSetup = ( ( Section )referenceRow.GetAncestor( NodeType.Section ) ).PageSetup;
                     // Worked example: a page 595 pt wide with 70 pt margins gives 455 pt. 455 −
                     // (200 + 60) = 195 pt, which over 6 visible columns is 32.5 pt per column.
                     double totalSectionWidthPt = pageSetup.PageWidth - pageSetup.LeftMargin - pageSetup.RightMargin;
-                    double row0WidthPt = referenceTable.Cells[1].CellFormat.Width;
-                    double row1WidthPt = referenceTable.Cells[2].CellFormat.Width;
+                    double row0WidthPt = referenceRow.Cells[1].CellFormat.Width;
+                    double row1WidthPt = referenceRow.Cells[2].CellFormat.Width;
                     double remainingMinWidthPt = row0WidthPt + row1WidthPt;
                     double remainingSpacePt = totalSectionWidthPt - remainingMinWidthPt;
                     // Math.Max prevents division by zero when every column is hidden.
@@ -268,7 +268,7 @@ namespace Lie.Legacy
                     double transposeRow0WidthPt;
                     if( transpose )
                     {
-                        double column0WidthPt = referenceTable.Cells[0].CellFormat.Width;
+                        double column0WidthPt = referenceRow.Cells[0].CellFormat.Width;
                         double remainingMinWidthInverced = column0WidthPt + row1WidthPt;
                         double remainingSpaceInverced = totalSectionWidthPt - remainingMinWidthInverced;
                         // Worked example: 455 − (35 + 60) = 360 pt, which over 8 visible columns
@@ -290,7 +290,7 @@ namespace Lie.Legacy
                             semiColumnHeaderBookmarkStart.ParentNode.RemoveChild( semiColumnHeaderBookmarkStart );
 
                             // Move bookmark to cell one.
-                            referenceTable.Cells[1].FirstParagraph.InsertAfter( semiColumnHeaderBookmarkStart, null );
+                            referenceRow.Cells[1].FirstParagraph.InsertAfter( semiColumnHeaderBookmarkStart, null );
                         }
 
                         transposeRow0WidthPt = row0WidthPt;
@@ -301,7 +301,7 @@ namespace Lie.Legacy
                     if( transpose && lcaLegendBookmark != null )
                     {
                         // Store formatting.
-                        FormatKeeper formatKeeper = new FormatKeeper( referenceTable.FirstCell.FirstParagraph );
+                        FormatKeeper formatKeeper = new FormatKeeper( referenceRow.FirstCell.FirstParagraph );
 
                         LcaTableType tableType = table.TableType;
 
@@ -335,7 +335,7 @@ namespace Lie.Legacy
                         formatKeeper.ApplyFormat( paragraphRight, FormatKeeper.ApplyOption.None );
 
                         // Insert the legend table after the legend bookmark's paragraph.
-                        Table refTable = referenceTable.ParentTable;
+                        Table refTable = referenceRow.ParentTable;
                         headerTable.LeftIndent = refTable.LeftIndent;
                         headerTable.LeftPadding = refTable.LeftPadding;
                         BookmarkStart semiColumnHeaderBookmarkStart = lcaLegendBookmark.BookmarkStart;
@@ -444,18 +444,16 @@ namespace Lie.Legacy
                             lcaRow.Cells.Remove( cell );
                         }
 
-                        // Despite the name, this counts every column, hidden or not, so it matches
-                        // the matrix column index.
-                        int visibleColIndex = 0;
+                        int columnIndex = 0;
                         foreach( LcaColumnDefinitionPoco definitionPoco in data.Lca.TableColumns )
                         {
                             if( !definitionPoco.IsVisible )
                             {
-                                ++visibleColIndex;
+                                ++columnIndex;
                                 continue;
                             }
 
-                            LcaValuePoco valuePoco = valueMatrix[rowIndex, visibleColIndex];
+                            LcaValuePoco valuePoco = valueMatrix[rowIndex, columnIndex];
 
                             // Create several cells similar to the first one.
                             Cell cell = ( Cell )cellReferenced.Clone( true );
@@ -464,7 +462,7 @@ namespace Lie.Legacy
                             // Values are always formatted with the invariant culture, so the
                             // decimal separator is a dot whatever the UI culture.
                             docBuilder.Write( GetValueForDocument( lcaRowDefinition.ShowExponential, valuePoco, CultureInfo.InvariantCulture ) );
-                            ++visibleColIndex;
+                            ++columnIndex;
                         }
 
                         // Adapt widths of columns to be displayed.
@@ -476,10 +474,10 @@ namespace Lie.Legacy
 
                     // One format, taken from the last data row's template cell, is applied to the
                     // whole table.
-                    cellReferencedFormatKeeper.ApplyFormat( referenceTable.ParentTable, FormatKeeper.ApplyOption.None );
+                    cellReferencedFormatKeeper.ApplyFormat( referenceRow.ParentTable, FormatKeeper.ApplyOption.None );
 
                     // Widen the second column a little.
-                    foreach( Row row in referenceTable.ParentTable.Rows )
+                    foreach( Row row in referenceRow.ParentTable.Rows )
                     {
                         Cell cell = row.Cells[1];
                         if( cell.CellFormat.Width > 65 )

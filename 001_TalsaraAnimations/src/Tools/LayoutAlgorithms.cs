@@ -152,7 +152,7 @@ namespace Talsara.Animations.Tools
         {
             var x = 0.0;
             var y = 0.0;
-            var width = 0.0;
+            var rowHeight = 0.0;
             foreach (var element in elements)
             {
                 var size = GetSize(element);
@@ -160,14 +160,14 @@ namespace Talsara.Animations.Tools
                 var currentWidth = size.X*scale;
                 // Tracks the tallest scaled height in the current row, used as the row step when
                 // wrapping.
-                width = Math.Max(currentHeight, width);
+                rowHeight = Math.Max(currentHeight, rowHeight);
                 // A new row starts only when the row already holds an element, so one element
                 // wider than the area still gets placed at x = 0; the 0.01 tolerance absorbs
                 // rounding.
                 if (x > 0 && x + currentWidth - area.Width > 0.01)
                 {
-                    y += width + spacing;
-                    width = currentHeight;
+                    y += rowHeight + spacing;
+                    rowHeight = currentHeight;
                     x = 0;
                 }
                 yield return new PositionInTemplate(element,

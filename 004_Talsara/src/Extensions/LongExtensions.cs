@@ -71,11 +71,11 @@ namespace Talsara.Extensions
 			{
 				// Index is floor(log1024(value)), e.g. 1536 gives 1 (KB) and 1.5; zero maps to
 				// bytes, and sizes of 1024 TB and above stay in TB.
-				double intIndex = Math.Floor((value > 0 ? Math.Log(value) : 0) / Math.Log(1024));
-				intIndex = Math.Min(intIndex, _units.Count - 1);
-				double dblValue = value / Math.Pow(1024, intIndex);
+				double unitIndex = Math.Floor((value > 0 ? Math.Log(value) : 0) / Math.Log(1024));
+				unitIndex = Math.Min(unitIndex, _units.Count - 1);
+				double dblValue = value / Math.Pow(1024, unitIndex);
 				// Plain bytes are shown without decimals; the number uses the current culture.
-				return dblValue.ToString((Math.Abs(intIndex - 0d) > Double.Epsilon) ? "F" + precision.ToString(CultureInfo.InvariantCulture) : "F0") + " " + _units[(int)intIndex];
+				return dblValue.ToString((Math.Abs(unitIndex - 0d) > Double.Epsilon) ? "F" + precision.ToString(CultureInfo.InvariantCulture) : "F0") + " " + _units[(int)unitIndex];
 			}
 		}
 	}

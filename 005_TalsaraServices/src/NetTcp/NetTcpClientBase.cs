@@ -58,19 +58,19 @@ namespace Talsara.Services.NetTcp
 
 		public static void Close(string hostName)
 		{
-			ChannelFactory<T> shlyuzClientChannelFactory;
+			ChannelFactory<T> channelFactory;
 			lock (_channelFactory)
 			{
-				if (_channelFactory.TryGetValue(hostName, out shlyuzClientChannelFactory))
+				if (_channelFactory.TryGetValue(hostName, out channelFactory))
 				{
 					_channelFactory.Remove(hostName);
-					if (shlyuzClientChannelFactory.State == CommunicationState.Faulted)
+					if (channelFactory.State == CommunicationState.Faulted)
 					{
-						shlyuzClientChannelFactory.Abort();
+						channelFactory.Abort();
 					}
 					else
 					{
-						shlyuzClientChannelFactory.Close();
+						channelFactory.Close();
 					}
 				}
 			}

@@ -50,15 +50,15 @@ namespace Lie.Client.Domain
 
             AddSelectedAuthorCommand = new RelayCommand(() =>
             {
-                LegalPersonPoco authorToAdd = SelectedNewOwner;
-                if (authorToAdd == null)
+                LegalPersonPoco ownerToAdd = SelectedNewOwner;
+                if (ownerToAdd == null)
                 {
                     return;
                 }
 
                 // Adding an owner whose Id is already listed is ignored, which keeps each Id in
                 // the list at most once.
-                if (Owners.Any(a => a.Id == authorToAdd.Id))
+                if (Owners.Any(a => a.Id == ownerToAdd.Id))
                 {
                     return;
                 }
@@ -126,14 +126,14 @@ namespace Lie.Client.Domain
 
             EditSelectedAuthorCommand = new RelayCommand(async () =>
             {
-                var ownerViemodel = SelectedOwner;
-                if (ownerViemodel == null)
+                var selectedOwner = SelectedOwner;
+                if (selectedOwner == null)
                 {
                     return;
                 }
                 // The dialog edits a deep copy, so cancelling it leaves the listed owner
                 // unchanged.
-                var selectedContactInfo = ownerViemodel.Data.DeepCopy();
+                var selectedContactInfo = selectedOwner.Data.DeepCopy();
                 var dialog = new ContactEditorDialog(data: selectedContactInfo, epdId: Document.Data.Epd2LanguageId, authorId: null, lcaOwnerId: selectedContactInfo.Id);
                 await DialogManager.ShowMetroDialogAsync(MainWindow.Instance, dialog);
             } , ()=> Enabled && SelectedOwner != null && MainViewModel.Instance.IsLoggedIn );

@@ -94,8 +94,8 @@ namespace Lie.Client.Tools
           var bookmark = (BookmarkStart) node;
           if ( bookmark.Bookmark.Name.IsEditableBookmark() )
           {
-            var bookmarkType = GetBookmarkWrapper( bookmark.Bookmark, document );
-            if ( bookmarkType != null ) chapters.Last().Add( bookmarkType );
+            var bookmarkLink = GetBookmarkWrapper( bookmark.Bookmark, document );
+            if ( bookmarkLink != null ) chapters.Last().Add( bookmarkLink );
           }
         }
       }

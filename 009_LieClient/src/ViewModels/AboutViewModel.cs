@@ -23,21 +23,21 @@ namespace Lie.Client.ViewModels
         {
             // The executing assembly is the client itself, so its file time and version describe
             // the installed build.
-            var ass = System.Reflection.Assembly.GetExecutingAssembly();
+            var assembly = System.Reflection.Assembly.GetExecutingAssembly();
 
-            var fi = new FileInfo(ass.Location);
+            var assemblyFile = new FileInfo(assembly.Location);
 
             // When the assembly has no file on disk, LastUpdated keeps its default value.
-            if (fi.Exists)
+            if (assemblyFile.Exists)
             {
-                LastUpdated = fi.LastWriteTime;
+                LastUpdated = assemblyFile.LastWriteTime;
             }
-            this.AssemblyVersion = ass.GetName().Version.ToString();
+            this.AssemblyVersion = assembly.GetName().Version.ToString();
             // IsNetworkDeployed is false when the binaries are run directly, and CurrentDeployment
             // is only read when it is true.
-            var cod = System.Deployment.Application.ApplicationDeployment.IsNetworkDeployed;
-            this.Deployment = cod ? "ClickOnce" : "Binary";
-            this.ClickOnceVersion = cod ? System.Deployment.Application.ApplicationDeployment.CurrentDeployment.CurrentVersion.ToString() : "None";
+            var isNetworkDeployed = System.Deployment.Application.ApplicationDeployment.IsNetworkDeployed;
+            this.Deployment = isNetworkDeployed ? "ClickOnce" : "Binary";
+            this.ClickOnceVersion = isNetworkDeployed ? System.Deployment.Application.ApplicationDeployment.CurrentDeployment.CurrentVersion.ToString() : "None";
             this.ServerUrl = Settings.Default.ServerUrl;
             // The static event keeps this instance alive for the lifetime of LocalizationHelper,
             // since nothing here unsubscribes.
