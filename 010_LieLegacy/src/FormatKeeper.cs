@@ -353,7 +353,7 @@ namespace Lie.Legacy
 
             // Keeping every paragraph with the next one and intact keeps the whole table together
             // on one page.
-            foreach (Paragraph paragraph in ((CompositeNode)table).GetChildNodes(NodeType.Paragraph, true))
+            foreach (Paragraph paragraph in table.GetChildNodes(NodeType.Paragraph, true))
             {
                 paragraph.ParagraphFormat.KeepWithNext = true;
                 paragraph.ParagraphFormat.KeepTogether = true;

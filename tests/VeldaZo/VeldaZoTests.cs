@@ -97,7 +97,7 @@ namespace Lie.Tests.VeldaZo
             server.Text = "b";
             Assert.True(ConflictVerificator.HasConflictsNonRecursive(local, server));
             // Without a server version there is nothing to conflict with.
-            Assert.False(ConflictVerificator.HasConflictsNonRecursive(local, (TextBookmarkPoco)null));
+            Assert.False(ConflictVerificator.HasConflictsNonRecursive(local, null));
 
             IList<LegalPersonPoco> localAuthors = new List<LegalPersonPoco> { new LegalPersonPoco { Id = Guid.NewGuid(), Name = "A" }, new LegalPersonPoco { Id = Guid.NewGuid(), Name = "B" } };
             IList<LegalPersonPoco> serverAuthors = RoundTrip(new List<LegalPersonPoco>(localAuthors));

@@ -67,7 +67,7 @@ namespace Talsara.Base
         /// </summary>
         public Boolean HasPropertyName(String propertyName)
         {
-            return TypeDescriptor.GetProperties(this)[propertyName] != (PropertyDescriptor)null;
+            return TypeDescriptor.GetProperties(this)[propertyName] != null;
         }
         protected virtual void OnPropertyChanged(PropertyChangedEventArgs e)
         {
@@ -147,7 +147,7 @@ namespace Talsara.Base
                 // T" yields null if the deserialized object is not a T.
                 IFormatter binaryFormatter = useFormatter ?? new BinaryFormatter();
                 binaryFormatter.Serialize(memoryStream, objectToCopy);
-                memoryStream.Position = (long)0;
+                memoryStream.Position = 0;
                 obj = binaryFormatter.Deserialize(memoryStream) as T;
             }
             return obj;

@@ -42,7 +42,7 @@ namespace Talsara.Localization
                 // A delegate already in the invocation list is not added again, so one handler
                 // never runs twice per change.
                 if ((_localizationChanged == null) ||
-                    (!_localizationChanged.GetInvocationList().Contains((Delegate)value)))
+                    (!_localizationChanged.GetInvocationList().Contains(value)))
                 {
                     _localizationChanged += value;
                 }

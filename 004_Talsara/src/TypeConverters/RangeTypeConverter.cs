@@ -86,7 +86,7 @@ namespace Talsara.TypeConverters
 
         public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
         {
-            StandardValuesCollection ret = new StandardValuesCollection(_defaultValues as ICollection);
+            StandardValuesCollection ret = new StandardValuesCollection(_defaultValues);
             return ret;
         }
 

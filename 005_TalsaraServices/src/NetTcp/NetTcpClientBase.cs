@@ -40,8 +40,7 @@ namespace Talsara.Services.NetTcp
 					foreach (var operation in channelFactory.Endpoint.Contract.Operations)
 					{
 						var dataContractBehavior =
-							operation.Behaviors.Find<DataContractSerializerOperationBehavior>()
-							as DataContractSerializerOperationBehavior;
+							operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
 						if (dataContractBehavior != null)
 						{
 							dataContractBehavior.MaxItemsInObjectGraph = Int32.MaxValue;

@@ -47,8 +47,7 @@ namespace Talsara.Services.NetTcp
 				foreach (var operation in ServiceHost.Description.Endpoints[0].Contract.Operations)
 				{
 					var dataContractBehavior =
-						operation.Behaviors.Find<DataContractSerializerOperationBehavior>()
-						as DataContractSerializerOperationBehavior;
+						operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
 					if (dataContractBehavior != null)
 					{
 						dataContractBehavior.MaxItemsInObjectGraph = Int32.MaxValue;

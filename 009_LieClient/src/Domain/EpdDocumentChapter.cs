@@ -122,9 +122,7 @@ namespace Lie.Client.Domain
 
         public void Remove(BookmarkLink element)
         {
-            // The cast makes this a plain reference check, bypassing any == overload on
-            // BookmarkLink.
-            if ((object)element == null)
+            if (element == null)
             {
                 return;
             }

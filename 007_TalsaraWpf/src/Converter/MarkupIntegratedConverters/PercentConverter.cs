@@ -77,7 +77,7 @@ namespace Talsara.Wpf.Converter.MarkupIntegratedConverters
             {
                 if (double.TryParse(tmpStr, NumberStyles.Float, culture, out var vdouble))
                 {
-                    return vdouble / (double)100;
+                    return vdouble / 100;
                 }
                 else
                 {
