@@ -64,10 +64,9 @@ namespace Lie.Client
 
                 // The creation date is appended as six digits yyMMdd after the four-part version,
                 // giving "Version a.b.c.d.yyMMdd".
-                string date = string.Format(CultureInfo.InvariantCulture,
+                return string.Format(CultureInfo.InvariantCulture,
                     "Version {0}.{1:yy}{2:MM}{3:dd}", version,
                     lastChangeTime.Date, lastChangeTime.Date, lastChangeTime.Date);
-                return date;
             }
         }
 

@@ -45,8 +45,7 @@ namespace Talsara.Animations.Animations
             var transform = new RotateTransform(angle);
             var center = transform.Value.Transform(rotationCenter);
             //Get difference between rotation center and real rotation center
-            var delta = rotationCenter - center;
-            return delta;
+            return rotationCenter - center;
         }
 
         #endregion

@@ -123,11 +123,10 @@ namespace Talsara.Animations.Animations {
         /// 10:00:02 plus 3 s gives 10:00:05.
         /// </summary>
         public DateTime GetStoryboardEndedTime() {
-            var oTime = animationsList.Max(oAnimation => {
+            return animationsList.Max(oAnimation => {
                 if(oAnimation.StartAt == null) return DateTime.MinValue;
                 return oAnimation.StartAt.Value.Add(oAnimation.Duration);
             } );
-            return oTime;
         }
 
         public void SkipToFill() {

@@ -503,9 +503,7 @@ namespace Talsara.Animations.Tools
 				return null;
 			}
 
-			object oNamedTarget = oContainingObject.FindName(strTargetName);
-
-			return oNamedTarget;
+			return oContainingObject.FindName(strTargetName);
 		}
 
 		/// <summary>

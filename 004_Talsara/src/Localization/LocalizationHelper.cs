@@ -170,9 +170,7 @@ namespace Talsara.Localization
 
             if (manager != null)
             {
-                var val = manager.GetString(key, culture);
-
-                return val;
+                return manager.GetString(key, culture);
             }
 
             return null;

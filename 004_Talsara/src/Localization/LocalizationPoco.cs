@@ -90,8 +90,7 @@ namespace Talsara.Localization
             {
                 return null;
             }
-            var val = localizedValueDto.Value;
-            return val;
+            return localizedValueDto.Value;
         }
         /// <summary>
         /// A null culture falls back to the default translation.
@@ -102,9 +101,7 @@ namespace Talsara.Localization
             {
                 return GetDefaultTranslation();
             }
-            var val = GetTranslation(culture.Name);
-
-            return val;
+            return GetTranslation(culture.Name);
         }
         /// <summary>
         /// No fallback here: an unknown culture name returns null.
@@ -117,8 +114,7 @@ namespace Talsara.Localization
             {
                 return null;
             }
-            var val = localizedValueDto.Value;
-            return val;
+            return localizedValueDto.Value;
         }
 
         private void DoAdd(string value, string cultureName)

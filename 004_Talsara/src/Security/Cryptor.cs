@@ -26,8 +26,7 @@ namespace Talsara.Security
 			CryptoStream cs = new CryptoStream(ms, alg.CreateEncryptor(), CryptoStreamMode.Write);
 			cs.Write(clearData, 0, clearData.Length);
 			cs.Close();
-			byte[] encryptedData = ms.ToArray();
-			return encryptedData;
+			return ms.ToArray();
 		}
 
 		public static string Encrypt(string clearText, string password, byte[] salt = null)
@@ -82,8 +81,7 @@ namespace Talsara.Security
 			var cs = new CryptoStream(ms, alg.CreateDecryptor(), CryptoStreamMode.Write);
 			cs.Write(cipherData, 0, cipherData.Length);
 			cs.Close();
-			byte[] decryptedData = ms.ToArray();
-			return decryptedData;
+			return ms.ToArray();
 		}
 
 		public static string Decrypt(string cipherText, string password, byte[] salt = null)
@@ -112,15 +110,13 @@ namespace Talsara.Security
 		public static Stream ReadEncrypted(Stream innerStream, string password, byte[] salt = null)
 		{
 			var alg = CreateRijndael(password, salt);
-			var cs = new CryptoStream(innerStream, alg.CreateDecryptor(), CryptoStreamMode.Read);
-			return cs;
+			return new CryptoStream(innerStream, alg.CreateDecryptor(), CryptoStreamMode.Read);
 		}
 
 		public static Stream WriteEncrypted(Stream innerStream, string password, byte[] salt = null)
 		{
 			var alg = CreateRijndael(password, salt);									
-			var cs = new CryptoStream(innerStream, alg.CreateEncryptor(), CryptoStreamMode.Write);
-			return cs;
+			return new CryptoStream(innerStream, alg.CreateEncryptor(), CryptoStreamMode.Write);
 		}
 
 		public static void Decrypt(string fileIn, string fileOut, string password, byte[] salt = null)

@@ -42,9 +42,7 @@ namespace Talsara.Tools
 
 			// The lazy match stops at the first closing tag, and tags match regardless of case.
 			// Each removed block becomes a single space.
-			var result = Regex.Replace(htmlInput, "<script[\\s\\S]*?</script>", " ", RegexOptions.IgnoreCase);
-
-			return result;
+			return Regex.Replace(htmlInput, "<script[\\s\\S]*?</script>", " ", RegexOptions.IgnoreCase);
 		}
 
 		/// <summary>

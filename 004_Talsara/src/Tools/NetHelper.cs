@@ -18,9 +18,7 @@ namespace Talsara.Tools
 			{
 				var ping = new Ping();
 				var reply = ping.Send(url);
-				var result = reply != null && reply.Status == IPStatus.Success;
-
-				return result;
+				return reply != null && reply.Status == IPStatus.Success;
 			}
 			catch(Exception)
 			{

@@ -86,8 +86,7 @@ namespace Talsara.TypeConverters
 
         public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
         {
-            StandardValuesCollection ret = new StandardValuesCollection(_defaultValues);
-            return ret;
+            return new StandardValuesCollection(_defaultValues);
         }
 
         /// <summary>

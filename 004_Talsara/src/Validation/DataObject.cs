@@ -67,9 +67,7 @@ namespace Talsara.Validation
         public static string Serialize(object obj, IEnumerable<Type> knownTypes = null)
         {
             var bytes = FlexibleSerializer.Serialize(obj, SerializerType.DataContract, knownTypes == null ? null : knownTypes.ToArray());
-            var xml = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
-
-            return xml;
+            return Encoding.UTF8.GetString(bytes, 0, bytes.Length);
         }
 
 
@@ -77,9 +75,7 @@ namespace Talsara.Validation
             where T : DataObject
         {
             var bytes = Encoding.UTF8.GetBytes(xml);
-            var obj = FlexibleSerializer.Deserialize<T>(bytes, SerializerType.DataContract, knownTypes == null ? null : knownTypes.ToArray());
-
-            return obj;
+            return FlexibleSerializer.Deserialize<T>(bytes, SerializerType.DataContract, knownTypes == null ? null : knownTypes.ToArray());
         }
 
         /// <summary>

@@ -39,8 +39,7 @@ namespace Talsara.Validation
         private static IEnumerable<PropertyInfo> GetProperties(Type type)
         {
             // GetProperties() returns only public properties, both instance and static.
-            var properties = type.GetTypeInfo().GetProperties();
-            return properties;
+            return type.GetTypeInfo().GetProperties();
         }
 
         private static Dictionary<string, ValidationAttribute[]> GetValidators(Type type)

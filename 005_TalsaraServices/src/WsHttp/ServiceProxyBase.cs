@@ -417,8 +417,7 @@ namespace Talsara.Services.WsHttp {
         private async Task<Exception> RunAsyncInternal(ServiceMethod serviceCall, string userName = null, string password = null, bool passCredentialsInHeader = false, Version passVersion = null) {
             // The blocking call, including all retries, runs on a thread-pool thread so the caller
             // is not held up.
-            var result = await Task<Exception>.Factory.StartNew(() => RunInternal(serviceCall, userName, password, passCredentialsInHeader, passVersion));
-            return result;
+            return await Task<Exception>.Factory.StartNew(() => RunInternal(serviceCall, userName, password, passCredentialsInHeader, passVersion));
         }
 
         /// <summary>

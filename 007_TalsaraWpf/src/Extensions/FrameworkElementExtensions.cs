@@ -77,9 +77,7 @@ namespace Talsara.Wpf.Extensions
 		/// <returns>A <see cref="BitmapEncoder"/> with this image</returns>
 		public static BitmapEncoder RenderBitmap(this FrameworkElement element, out double width, out double height)
 		{
-			BitmapEncoder encoder = GetImageEncoder(out width, out height, element);
-
-			return encoder;
+			return GetImageEncoder(out width, out height, element);
 		}
 
 		/// <summary>

@@ -22,8 +22,7 @@ namespace Talsara.Wpf.Extensions
 			// Centre equals the corner plus half the size, e.g. a corner at (0,0,0) with size
 			// (2,4,6) gives (1,2,3). An empty Rect3D has an infinite corner and negative size, so
 			// its centre is not meaningful.
-			var vector = center + (size / 2);
-			return vector;
+			return center + (size / 2);
 		}
 	}
 }

@@ -220,8 +220,7 @@ namespace Talsara.Wpf.Extensions
 			{
 				return bounds;
 			}
-			Rect3D transformedBounds = visual.Transform.TransformBounds(bounds);
-			return transformedBounds;
+			return visual.Transform.TransformBounds(bounds);
 		}
 
 		#endregion Single visual

@@ -36,8 +36,7 @@ namespace Talsara.Wpf.Extensions
 				XamlWriter.Save(visual, memoryStream);
 				memoryStream.Seek(0, SeekOrigin.Begin);
 				// The result is null if the loaded root is not of type T.
-				var result = XamlReader.Load(memoryStream) as T;
-				return result;
+				return XamlReader.Load(memoryStream) as T;
 			}
 		}
 	}

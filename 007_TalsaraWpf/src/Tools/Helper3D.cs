@@ -43,8 +43,7 @@ namespace Talsara.Wpf.Tools
                 upperBound = new Vector3D(Math.Max(upperBound.X, b.X + b.SizeX), Math.Max(upperBound.Y, b.Y + b.SizeY), Math.Max(upperBound.Z, b.Z + b.SizeZ));
             }
 
-            var result = new Rect3D(lowerBound.X, lowerBound.Y, lowerBound.Z, upperBound.X - lowerBound.X, upperBound.Y - lowerBound.Y, upperBound.Z - lowerBound.Z);
-            return result;
+            return new Rect3D(lowerBound.X, lowerBound.Y, lowerBound.Z, upperBound.X - lowerBound.X, upperBound.Y - lowerBound.Y, upperBound.Z - lowerBound.Z);
         }
     }
 }
