@@ -84,7 +84,7 @@ namespace Lie.Legacy
                     double dpx;
                     if (widthMatchPixels.Success && double.TryParse(widthMatchPixels.Groups[1].Value, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out dpx))
                     {
-                        scale = dpx / (isWideImage ? 748 : 374);
+                        scale = dpx / (isWideImage ? GlobalConstants.HtmlFullWidth : GlobalConstants.HtmlTextColumnWidth);
                     }
                 }
 
@@ -96,7 +96,7 @@ namespace Lie.Legacy
                     double dpxL;
                     if (widthMatchLegacy.Success && double.TryParse(widthMatchLegacy.Groups[1].Value, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out dpxL))
                     {
-                        scale = dpxL / (isWideImage ? 748 : 374);
+                        scale = dpxL / (isWideImage ? GlobalConstants.HtmlFullWidth : GlobalConstants.HtmlTextColumnWidth);
                     }
                 }
 

@@ -256,7 +256,7 @@ namespace Talsara.Animations.Animations
         {
             // ActualWidth/ActualHeight are zero before layout, so the declared Width/Height is
             // used then; an unset declared size is NaN.
-            get { return new Vector(Math.Abs(element.ActualWidth) > 1e-5 ? element.ActualWidth : element.Width, Math.Abs(element.ActualHeight) > 1e-5 ? element.ActualHeight : element.Height); }
+            get { return new Vector(Math.Abs(element.ActualWidth) > AnimationInterface.NEGLIGIBLE ? element.ActualWidth : element.Width, Math.Abs(element.ActualHeight) > AnimationInterface.NEGLIGIBLE ? element.ActualHeight : element.Height); }
         }
 
         internal TransformInfo TransformInfo
@@ -369,7 +369,7 @@ namespace Talsara.Animations.Animations
         {
             if (Disposed) throw new ObjectDisposedException("The animation was already disposed!");
 
-            if (Math.Abs(CurrentRotation - newRotation) < 0.00001)
+            if (Math.Abs(CurrentRotation - newRotation) < AnimationInterface.NEGLIGIBLE)
                 return;
 
 
@@ -389,7 +389,7 @@ namespace Talsara.Animations.Animations
             {
                 // Retargeting to the same endpoints returns false and leaves the start time alone,
                 // so repeated calls do not restart the easing.
-                if(Math.Abs(animationRotate.From - from) < 0.00001 && Math.Abs(animationRotate.To - to) < 0.00001)
+                if(Math.Abs(animationRotate.From - from) < AnimationInterface.NEGLIGIBLE && Math.Abs(animationRotate.To - to) < AnimationInterface.NEGLIGIBLE)
                     return false;
                 animationRotate.From = from;
                 animationRotate.To = to;
@@ -401,7 +401,7 @@ namespace Talsara.Animations.Animations
             {
                 // No animation is created when the element already shows the target; false tells
                 // the caller nothing will run.
-                if (Math.Abs(CurrentRotation - to) < 0.00001)
+                if (Math.Abs(CurrentRotation - to) < AnimationInterface.NEGLIGIBLE)
                     return false;
                 animationRotate = new CompositionTargetRenderingDoubleAnimation((v => CurrentRotation = v),
                                                                                   AnimationInterface.DateTimeNow, from, to, duration, easingFunction)
@@ -427,7 +427,7 @@ namespace Talsara.Animations.Animations
         {
             if (Disposed) throw new ObjectDisposedException("The animation was already disposed!");
 
-            if (Math.Abs(CurrentScale - newScale) < 0.00001)
+            if (Math.Abs(CurrentScale - newScale) < AnimationInterface.NEGLIGIBLE)
                 return;
 
             AbortAnimationScale();
@@ -444,7 +444,7 @@ namespace Talsara.Animations.Animations
 
             if (animationScale != null)
             {
-                if (Math.Abs(animationScale.From - from) < 0.00001 && Math.Abs(animationScale.To - to) < 0.00001)
+                if (Math.Abs(animationScale.From - from) < AnimationInterface.NEGLIGIBLE && Math.Abs(animationScale.To - to) < AnimationInterface.NEGLIGIBLE)
                     return false;
                 animationScale.From = from;
                 animationScale.To = to;
@@ -454,7 +454,7 @@ namespace Talsara.Animations.Animations
             }
             else
             {
-                if (Math.Abs(CurrentScale - to) < 0.00001)
+                if (Math.Abs(CurrentScale - to) < AnimationInterface.NEGLIGIBLE)
                     return false;
                 animationScale = new CompositionTargetRenderingDoubleAnimation((v => CurrentScale = v),
                                                                                   AnimationInterface.DateTimeNow, from, to, duration, easingFunction)
@@ -482,10 +482,10 @@ namespace Talsara.Animations.Animations
             if (animationTranslation != null)
             {
                 var distanceFrom = animationTranslation.From - from;
-                if (distanceFrom.Length < 0.00001)
+                if (distanceFrom.Length < AnimationInterface.NEGLIGIBLE)
                 {
                     var distanceTo = animationTranslation.To - to;
-                    if (distanceTo.Length < 0.00001)
+                    if (distanceTo.Length < AnimationInterface.NEGLIGIBLE)
                     {
                         return false;
                     }
@@ -498,7 +498,7 @@ namespace Talsara.Animations.Animations
             }
             else
             {
-                if ((CurrentPosition - to).Length < 0.00001)
+                if ((CurrentPosition - to).Length < AnimationInterface.NEGLIGIBLE)
                     return false;
                 animationTranslation = new CompositionTargetRenderingVectorAnimation((v => CurrentPosition = v), 
                     AnimationInterface.DateTimeNow, from, to, duration, easingFunction)
@@ -555,7 +555,7 @@ namespace Talsara.Animations.Animations
         {
             if (Disposed) throw new ObjectDisposedException("The animation was already disposed!");
 
-            if (Math.Abs(delta) < 0.00001) return;
+            if (Math.Abs(delta) < AnimationInterface.NEGLIGIBLE) return;
             // A null delta clears any earlier manipulation centre, so the update pivots on the
             // element centre.
             transformOriginDelta = manipulationCenterDelta;
@@ -588,7 +588,7 @@ namespace Talsara.Animations.Animations
         {
             if (Disposed) throw new ObjectDisposedException("The animation was already disposed!");
             // Scale deltas are factors, so 1 means no change; to must be multiplied, not added.
-            if (Math.Abs(delta - 1) < 0.00001)
+            if (Math.Abs(delta - 1) < AnimationInterface.NEGLIGIBLE)
                 return;
             transformOriginDelta = manipulationCenterDelta;
             
@@ -615,7 +615,7 @@ namespace Talsara.Animations.Animations
         {
             if (Disposed) throw new ObjectDisposedException("The animation was already disposed!");
 
-            if (Math.Abs(delta.X) < 0.00001 && Math.Abs(delta.Y) < 0.00001) return;
+            if (Math.Abs(delta.X) < AnimationInterface.NEGLIGIBLE && Math.Abs(delta.Y) < AnimationInterface.NEGLIGIBLE) return;
 
             if (animationTranslation != null)
             {

@@ -20,8 +20,8 @@ namespace Talsara.Animations.Core
         /// <summary>
         /// Threshold below which a difference is treated as zero.
         /// </summary>
-        internal const double NEGLIBLE = 1.0E-05;
-        private const double DEFAULT_MAXMIMUM_RENDER_AT_SCALE = 4d;
+        internal const double NEGLIGIBLE = 1.0E-05;
+        private const double DEFAULT_MAXIMUM_RENDER_AT_SCALE = 4d;
         private const double DEFAULT_MINIMUM_RENDER_AT_SCALE = 0.1;
 
         private static double? _smoothAnimationSpeed;
@@ -52,7 +52,7 @@ namespace Talsara.Animations.Core
 
         public static double MaxRenderAtScale
         {
-            get { return _maxRenderAtScale ?? DEFAULT_MAXMIMUM_RENDER_AT_SCALE; }
+            get { return _maxRenderAtScale ?? DEFAULT_MAXIMUM_RENDER_AT_SCALE; }
             set { _maxRenderAtScale = value; }
         }
 

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Talsara.Animations.Animations;
+using Talsara.Animations.Core;
 
 namespace Talsara.Animations.Tools
 {
@@ -76,8 +77,8 @@ namespace Talsara.Animations.Tools
 
 			if(element.CheckAccess())
 				return new Vector(
-					Math.Abs(element.ActualWidth) > 0.00001 ? element.ActualWidth : element.Width,
-					Math.Abs(element.ActualHeight) > 0.00001 ? element.ActualHeight : element.Height);
+					Math.Abs(element.ActualWidth) > AnimationInterface.NEGLIGIBLE ? element.ActualWidth : element.Width,
+					Math.Abs(element.ActualHeight) > AnimationInterface.NEGLIGIBLE ? element.ActualHeight : element.Height);
 
 			double _ActualWidth = (double)element.Dispatcher.Invoke(
 			(DispatcherOperationCallback)(param0 => element.GetValue(FrameworkElement.ActualWidthProperty)),
@@ -88,7 +89,7 @@ namespace Talsara.Animations.Tools
 
 			// The UI-thread branch tests each dimension apart, but here one non-zero actual size
 			// is enough to return both actual sizes.
-			if(_ActualWidth > 0.00001 || _ActualHeight > 0.00001)
+			if(_ActualWidth > AnimationInterface.NEGLIGIBLE || _ActualHeight > AnimationInterface.NEGLIGIBLE)
 				return new Vector(_ActualWidth, _ActualHeight);
 
 			double _Width = (double)element.Dispatcher.Invoke(

@@ -37,7 +37,7 @@ namespace Talsara.Services.NetTcp
 					                    SendTimeout = new TimeSpan(0, 10, 0),
 					                    TransferMode = TransferMode.Buffered,
 					                    MaxBufferSize = Int32.MaxValue,
-					                    MaxReceivedMessageSize = 2147483647,
+					                    MaxReceivedMessageSize = Int32.MaxValue,
 					                    PortSharingEnabled = true
 				                    };
 				string endPointAddress = string.Format(CultureInfo.InvariantCulture,

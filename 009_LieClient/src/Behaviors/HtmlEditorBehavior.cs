@@ -273,7 +273,7 @@ namespace Lie.Client.Behaviors
             // clamped to the end.
             string secondPart = fullHtml.Substring(Math.Min(caretPosition + htmlLength, fullHtml.Length));
             // The wide image gets twice the width of the narrow one: 748 against 374 pixels.
-            var imageString = $"<img src=\"{tmpImage.AbsolutePath}\" class=\"{(isWideImage ? "imagewide" : "imagenarrow")}\" width=\"{(isWideImage ? 748 : 374)}\"/>";
+            var imageString = $"<img src=\"{tmpImage.AbsolutePath}\" class=\"{(isWideImage ? "imagewide" : "imagenarrow")}\" width=\"{(isWideImage ? Lie.Legacy.GlobalConstants.HtmlFullWidth : Lie.Legacy.GlobalConstants.HtmlTextColumnWidth)}\"/>";
 
             var updatedHtml = firstPart + imageString + secondPart;
 
