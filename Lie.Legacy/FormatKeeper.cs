@@ -498,11 +498,10 @@ namespace Lie.Legacy
             else
             {
                 // Calculate remaining width for columns.
-                double rTotal = totalFixed;
                 int total = relativeCount + autoCount;
                 // The remaining width can be negative when fixed cells take most of it, and auto
                 // or percent cells then get a negative width.
-                double width = pageWidth - rTotal;
+                double width = pageWidth - totalFixed;
                 if (total > 0)
                 {
                     double cellwidth = width / total;
