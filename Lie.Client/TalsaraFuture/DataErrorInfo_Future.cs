@@ -69,16 +69,8 @@ namespace Lie.Client.TalsaraFuture
             // use cache to lazy load type specific validator
             lock (_lockObject)
             {
-                if (_cachedValidators.ContainsKey(type))
-                {
-                    return _cachedValidators[type];
-                }
-            }
-
-            lock (_lockObject)
-            {
-                // Checked again inside the lock so that concurrent first calls for one type create
-                // a single ValidationInfo_Future.
+                // Looked up and stored under one lock so that concurrent first calls for one type
+                // create a single ValidationInfo_Future.
                 if (!_cachedValidators.ContainsKey(type))
                 {
                     var validationInfo = new ValidationInfo_Future(type);

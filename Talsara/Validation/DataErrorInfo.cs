@@ -58,16 +58,8 @@ namespace Talsara.Validation
         {
             lock (_lockObject)
             {
-                if (_cachedValidators.ContainsKey(type))
-                {
-                    return _cachedValidators[type];
-                }
-            }
-
-            lock (_lockObject)
-            {
-                // Checked again inside the lock so that only one ValidationInfo is ever stored for
-                // each type.
+                // Looked up and stored under one lock so that only one ValidationInfo is ever
+                // stored for each type.
                 if (!_cachedValidators.ContainsKey(type))
                 {
                     var newValidationInfo = new ValidationInfo(type);
