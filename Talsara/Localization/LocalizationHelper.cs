@@ -27,14 +27,6 @@ namespace Talsara.Localization
 
         private static readonly Dictionary<string, ResourceManager> _managers = new Dictionary<string, ResourceManager>();
 
-        private static bool IsManagerCached(string assemblyName)
-        {
-            lock (_lockObject)
-            {
-                return _managers.ContainsKey(assemblyName);
-            }
-        }
-
         public static event EventHandler<ObjectEventArgs<CultureInfo>> LocalizationChanged
         {
             add
@@ -108,63 +100,49 @@ namespace Talsara.Localization
 
             // Each key is resolved once. A later change to AssemblyName or DictionaryName does not
             // affect a key that is already cached.
-            if (!IsManagerCached(assemblyName))
+            lock (_lockObject)
             {
-                lock (_lockObject)
+                if (!_managers.TryGetValue(assemblyName, out manager))
                 {
-                    if (!_managers.ContainsKey(assemblyName))
+                    Assembly assembly;
+
+                    // The DEFAULT_ASSEMBLY key stands for AssemblyName when set, otherwise the
+                    // entry assembly.
+                    if (assemblyName == DEFAULT_ASSEMBLY)
                     {
-                        Assembly assembly;
-
-                        // The DEFAULT_ASSEMBLY key stands for AssemblyName when set, otherwise the
-                        // entry assembly.
-                        if (assemblyName == DEFAULT_ASSEMBLY)
-                        {
-                            assembly = String.IsNullOrWhiteSpace(AssemblyName)
-                                ? Assembly.GetEntryAssembly()
-                                : Assembly.Load(AssemblyName);
-                        }
-                        else
-                        {
-                            assembly = Assembly.Load(assemblyName);
-                        }
-
-                        // Sorted by simple name, so among several types with the same simple name
-                        // the match is stable.
-                        var allTypes = assembly.GetTypes().OrderBy(t => t.Name).ToArray();
-                        // An exact full-name match wins over a simple-name match. Both use
-                        // DictionaryName, or "Resources" when it is null.
-                        var dict =
-                            allTypes.FirstOrDefault(
-                            t => t.FullName == (DictionaryName ?? DEFAULT_DICTIONARY))
-                            ??
-                            allTypes.FirstOrDefault(
-                            t => t.Name == (DictionaryName ?? DEFAULT_DICTIONARY));
-
-                        if (dict != null)
-                        {
-                            manager = new ResourceManager(dict);
-                            _managers.Add(assemblyName, manager);
-                        }
-                        else
-                        {
-                            // Nothing is cached on failure, so the next call searches the assembly
-                            // again.
-                            Console.WriteLine("Initialisieren von ResourceManager fehlgeschlagen!");
-                        }
-
+                        assembly = String.IsNullOrWhiteSpace(AssemblyName)
+                            ? Assembly.GetEntryAssembly()
+                            : Assembly.Load(AssemblyName);
                     }
                     else
                     {
-                        manager = _managers[assemblyName];
+                        assembly = Assembly.Load(assemblyName);
                     }
-                }
-            }
-            else
-            {
-                lock (_lockObject)
-                {
-                    manager = _managers[assemblyName];
+
+                    // Sorted by simple name, so among several types with the same simple name
+                    // the match is stable.
+                    var allTypes = assembly.GetTypes().OrderBy(t => t.Name).ToArray();
+                    // An exact full-name match wins over a simple-name match. Both use
+                    // DictionaryName, or "Resources" when it is null.
+                    var dict =
+                        allTypes.FirstOrDefault(
+                        t => t.FullName == (DictionaryName ?? DEFAULT_DICTIONARY))
+                        ??
+                        allTypes.FirstOrDefault(
+                        t => t.Name == (DictionaryName ?? DEFAULT_DICTIONARY));
+
+                    if (dict != null)
+                    {
+                        manager = new ResourceManager(dict);
+                        _managers.Add(assemblyName, manager);
+                    }
+                    else
+                    {
+                        // Nothing is cached on failure, so the next call searches the assembly
+                        // again.
+                        Console.WriteLine("Initialisieren von ResourceManager fehlgeschlagen!");
+                    }
+
                 }
             }
 
