@@ -394,6 +394,20 @@ namespace Talsara.Services.WsHttp {
         }
 
         /// <summary>
+        /// Writes the credentials and the version into the outgoing headers of the current
+        /// operation context scope, each only when asked for.
+        /// </summary>
+        private static void WriteHeaders(string userName, string password, bool passCredentialsInHeader, Version passVersion) {
+            if (passCredentialsInHeader) {
+                OperationContextExtensions.WriteCredentialsToHeader(userName, password);
+            }
+
+            if (passVersion != null) {
+                OperationContextExtensions.WriteVersionToHeader(passVersion);
+            }
+        }
+
+        /// <summary>
         /// Creates the factory.
         /// </summary>
         /// <param name="binding">The binding.</param>
@@ -463,13 +477,7 @@ namespace Talsara.Services.WsHttp {
                 // are written once inside it, and a retry on a replaced channel writes them again
                 // in its own scope, so each attempt carries them.
                 using (new OperationContextScope((IContextChannel)service)) {
-                    if (passCredentialsInHeader) {
-                        OperationContextExtensions.WriteCredentialsToHeader(userName, password);
-                    }
-
-                    if (passVersion != null) {
-                        OperationContextExtensions.WriteVersionToHeader(passVersion);
-                    }
+                    WriteHeaders(userName, password, passCredentialsInHeader, passVersion);
 
                     // A faulted channel is replaced by a new one before the next attempt.
                     Func<TResult> executeServiceCall = () => {
@@ -480,13 +488,7 @@ namespace Talsara.Services.WsHttp {
                         ((ICommunicationObject)service).Abort();
                         service = CreateService(userName, password);
                         using (new OperationContextScope((IContextChannel)service)) {
-                            if (passCredentialsInHeader) {
-                                OperationContextExtensions.WriteCredentialsToHeader(userName, password);
-                            }
-
-                            if (passVersion != null) {
-                                OperationContextExtensions.WriteVersionToHeader(passVersion);
-                            }
+                            WriteHeaders(userName, password, passCredentialsInHeader, passVersion);
 
                             return serviceCall(service);
                         }
@@ -539,13 +541,7 @@ namespace Talsara.Services.WsHttp {
             Exception error = null;
             try {
                 using (new OperationContextScope((IContextChannel)service)) {
-                    if (passCredentialsInHeader) {
-                        OperationContextExtensions.WriteCredentialsToHeader(userName, password);
-                    }
-
-                    if (passVersion != null) {
-                        OperationContextExtensions.WriteVersionToHeader(passVersion);
-                    }
+                    WriteHeaders(userName, password, passCredentialsInHeader, passVersion);
 
                     Action executeServiceCall = () => serviceCall(service);
                     DoTryThreeTimes(executeServiceCall, 0);
