@@ -356,6 +356,7 @@ namespace Lie.Client.Behaviors
                     var htmlTag = match.Groups[0];
                     var htmlTagStartIndexInHtml = htmlTag.Index;
                     var htmlTagLength = htmlTag.Length;
+                    var isEntity = htmlTag.Value.StartsWith("&", StringComparison.OrdinalIgnoreCase);
                     // A tag starting after the selection point cannot move it, so the offset
                     // gathered so far is final.
                     if (htmlTagStartIndexInHtml > selectionIndex)
@@ -368,8 +369,8 @@ namespace Lie.Client.Behaviors
                         // length.
                         spaceToAdd += htmlTagLength;
                     }
-                    htmlCode = htmlCode.Substring(0, htmlTagStartIndexInHtml) + (htmlTag.Value.StartsWith("&", StringComparison.OrdinalIgnoreCase) ? " " : string.Empty) + htmlCode.Substring(htmlTagStartIndexInHtml + htmlTagLength);
-                    if (htmlTag.Value.StartsWith("&", StringComparison.OrdinalIgnoreCase))
+                    htmlCode = htmlCode.Substring(0, htmlTagStartIndexInHtml) + (isEntity ? " " : string.Empty) + htmlCode.Substring(htmlTagStartIndexInHtml + htmlTagLength);
+                    if (isEntity)
                     {
                         // Example: with "a&amp;b" and selectionIndex 2, the entity adds 5 then
                         // loses 1, giving 6, the index of "b".
