@@ -204,9 +204,16 @@ namespace Talsara.Animations.Controls
                 TimeSpan.FromMilliseconds(durationOverride ?? AnimationInterface.AnimatingControlsAnimationTime),
                 callback: () =>
                             {
+                                // A slide started during this one stacks a second callback on the
+                                // same presenter; only the first completes the swap.
+                                if (!isSliding)
+                                {
+                                    return;
+                                }
+
                                 // Completion order: unload the old content, clear it, swap roles,
-                                // load the new content, then run any reset held back during the
-                                // slide.
+                                // load the content now shown, then run any reset held back during
+                                // the slide.
                                 var delayedLoading = actualPresenter.Content as IDelayedLoading;
                                 if (delayedLoading != null)
                                 {
@@ -220,7 +227,7 @@ namespace Talsara.Animations.Controls
                                 actualPresenter = offScreenPresenter;
                                 offScreenPresenter = tmpPresenter;
 
-                                var newDelayedLoading = newContent as IDelayedLoading;
+                                var newDelayedLoading = actualPresenter.Content as IDelayedLoading;
                                 if (newDelayedLoading != null)
                                 {
                                     newDelayedLoading.Loaded();
