@@ -514,13 +514,13 @@ namespace Lie.Client.Domain
                                      let maxX = cap.Value.Max(p => p.X)
                                      let minY = cap.Value.Min(p => p.Y)
                                      let maxY = cap.Value.Max(p => p.Y)
-                                     select new { cap.Value, minX, maxX, minY, maxY };
+                                     select new { cap.Key, cap.Value, minX, maxX, minY, maxY };
                     foreach (var o in occurances)
                     {
                         // Width and height are max minus min. For pixels at x 10 to 20 the width
                         // is 10.
                         var rectangle = new Rectangle(o.minX, o.minY, o.maxX - o.minX, o.maxY - o.minY);
-                        yield return new Occurrence(GetColorCode(rectangle, aforgeImage), pageIndex, rectangle, new Vector(aforgeImage.Width, aforgeImage.Height));
+                        yield return new Occurrence(o.Key, pageIndex, rectangle, new Vector(aforgeImage.Width, aforgeImage.Height));
                     }
                 }
             }

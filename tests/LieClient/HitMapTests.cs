@@ -21,11 +21,13 @@ namespace Lie.Tests.LieClient
             using (var graphics = Graphics.FromImage(bitmap))
             {
                 graphics.Clear(Color.White);
-                // Two separate bookmarks, and two that touch and must be split by their blue code.
+                // Two separate bookmarks, and two that touch and must be split by their blue code:
+                // the box of the L-shaped one holds more of its neighbour's colour than its own.
                 graphics.FillRectangle(new SolidBrush(Color.FromArgb(127, 127, 0)), 10, 10, 30, 20);
                 graphics.FillRectangle(new SolidBrush(Color.FromArgb(127, 127, 64)), 60, 10, 40, 30);
-                graphics.FillRectangle(new SolidBrush(Color.FromArgb(127, 127, 128)), 10, 60, 50, 20);
-                graphics.FillRectangle(new SolidBrush(Color.FromArgb(127, 127, 192)), 60, 60, 50, 20);
+                graphics.FillRectangle(new SolidBrush(Color.FromArgb(127, 127, 192)), 10, 60, 100, 20);
+                graphics.FillRectangle(new SolidBrush(Color.FromArgb(127, 127, 128)), 10, 60, 50, 3);
+                graphics.FillRectangle(new SolidBrush(Color.FromArgb(127, 127, 128)), 10, 60, 3, 20);
                 // Too small to count as a region.
                 graphics.FillRectangle(new SolidBrush(Color.FromArgb(127, 127, 1)), 150, 10, 3, 3);
                 bitmap.Save(path, ImageFormat.Png);
@@ -39,7 +41,7 @@ namespace Lie.Tests.LieClient
             AssertBounds(found.Single(o => o.ColorCode == 0), 10, 10, 30, 20);
             AssertBounds(found.Single(o => o.ColorCode == 64), 60, 10, 40, 30);
             AssertBounds(found.Single(o => o.ColorCode == 128), 10, 60, 50, 20);
-            AssertBounds(found.Single(o => o.ColorCode == 192), 60, 60, 50, 20);
+            AssertBounds(found.Single(o => o.ColorCode == 192), 13, 60, 97, 20);
             Assert.True(found.Single(o => o.ColorCode == 64).Contains(new System.Windows.Vector(0.4, 0.2)));
             File.Delete(path);
         }
