@@ -277,20 +277,20 @@ namespace Lie.Legacy
             // logged.
             try
             {
+                // The collection-wide setters run before the per-edge copies, so an edge that
+                // differs from the source collection's own values keeps its own border.
+                target.Color = source.Color;
+                target.DistanceFromText = source.DistanceFromText;
+                target.LineStyle = source.LineStyle;
+                target.LineWidth = source.LineWidth;
+                target.Shadow = source.Shadow;
+
                 ApplyBorder(target.Bottom, source.Bottom);
                 ApplyBorder(target.Top, source.Top);
                 ApplyBorder(target.Left, source.Left);
                 ApplyBorder(target.Right, source.Right);
                 ApplyBorder(target.Horizontal, source.Horizontal);
                 ApplyBorder(target.Vertical, source.Vertical);
-                
-                // The collection-wide setters run after the per-edge copies, so any edge that
-                // differs from the source collection's own values is overwritten.
-                target.Color = source.Color;
-                target.DistanceFromText = source.DistanceFromText;
-                target.LineStyle = source.LineStyle;
-                target.LineWidth = source.LineWidth;
-                target.Shadow = source.Shadow;
             }
             catch (Exception ex)
             {

@@ -243,6 +243,7 @@ namespace Lie.Tests.LieLegacy
             builder.Write("Intro ");
             builder.Font.Name = "Arial";
             builder.Font.Size = 9;
+            builder.ParagraphFormat.Borders.Bottom.Color = Color.Blue;
             Field(builder, "EPDEdit_Text", "old text");
             Bookmark bookmark = document.Range.Bookmarks["EPDEdit_Text"];
             var keeper = new FormatKeeper(bookmark.GetContent().OfType<Run>().Single());
@@ -256,6 +257,9 @@ namespace Lie.Tests.LieLegacy
             Assert.All(runs, r => Assert.Equal("Arial", r.Font.Name));
             Assert.All(runs, r => Assert.Equal(9.0, r.Font.Size));
             Assert.True(runs[1].Font.Bold);
+            // Only the bottom edge has a border, and the copied paragraph keeps it that way.
+            Assert.Equal(Color.Blue, ((Paragraph)runs[2].ParentNode).ParagraphFormat.Borders.Bottom.Color);
+            Assert.Equal(Color.Empty, ((Paragraph)runs[2].ParentNode).ParagraphFormat.Borders.Top.Color);
 
             bookmark.Paint(Color.Red);
             Assert.All(runs, r => Assert.Equal(Color.Red, r.Font.HighlightColor));
