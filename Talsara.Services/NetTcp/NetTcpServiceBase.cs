@@ -43,7 +43,6 @@ namespace Talsara.Services.NetTcp
 				string endPointAddress = string.Format(CultureInfo.InvariantCulture,
 					"net.tcp://{0}/{1}", Dns.GetHostName(), typeof (T).Name);
 				ServiceHost.AddServiceEndpoint(typeof(T), netTcpBinding, endPointAddress);
-				ServiceHost.Open();
 				foreach (var operation in ServiceHost.Description.Endpoints[0].Contract.Operations)
 				{
 					var dataContractBehavior =
@@ -53,6 +52,7 @@ namespace Talsara.Services.NetTcp
 						dataContractBehavior.MaxItemsInObjectGraph = Int32.MaxValue;
 					}
 				}
+				ServiceHost.Open();
 			}
 			catch (Exception ex)
 			{
