@@ -161,6 +161,13 @@ namespace Talsara.Serialization
                         GetAllTypesInObjectTree(enumObj, knownTypes);
                     }
                 }
+                else if (subObj != null)
+                {
+                    // The nested object's own type may have been added just above, which would
+                    // stop the walk at once, so it is taken out and added back by the walk.
+                    knownTypes.Remove(subObj.GetType().FullName);
+                    GetAllTypesInObjectTree(subObj, knownTypes);
+                }
             }
 
             return knownTypes;

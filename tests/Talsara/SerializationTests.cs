@@ -34,6 +34,11 @@ namespace Lie.Tests.TalsaraTests
             public List<Member> Friends { get; set; }
         }
 
+        public class Shipment
+        {
+            public Order Order { get; set; }
+        }
+
         [Theory]
         [InlineData(SerializerType.Binary)]
         [InlineData(SerializerType.DataContract)]
@@ -59,7 +64,7 @@ namespace Lie.Tests.TalsaraTests
         }
 
         [Fact]
-        public void GetAllTypesInObjectTreeSkipsIndexersAndNullItems()
+        public void GetAllTypesInObjectTreeWalksNestedObjectsAndSkipsIndexersAndNullItems()
         {
             var member = new Member { Friends = new List<Member> { new Member(), null } };
 
@@ -68,6 +73,7 @@ namespace Lie.Tests.TalsaraTests
             Assert.Contains(typeof(Member).FullName, types.Keys);
             Assert.Contains(typeof(List<Member>).FullName, types.Keys);
             Assert.Contains(typeof(List<int>).FullName, FlexibleSerializer.GetAllTypesInObjectTree(new List<int> { 1 }).Keys);
+            Assert.Contains(typeof(Line).FullName, FlexibleSerializer.GetAllTypesInObjectTree(new Shipment { Order = new Order { Lines = new List<Line>() } }).Keys);
         }
     }
 }
