@@ -46,8 +46,8 @@ namespace Lie.Client.Domain
 			this.CommentsForLca = new ObservableCollection<CommentPoco>();
 			this.IsServerVersion = isServerVersion;
 			this.RebuildCommentsCollection();
-			// This is a static event, so the handler keeps this wrapper reachable until it is
-			// removed.
+			// This is a static event, so the handler keeps this wrapper reachable until Dispose
+			// removes it.
 			LocalizationHelper.LocalizationChanged += this.LocalizationHelperOnLocalizationChanged;
 		}
 
@@ -314,9 +314,9 @@ namespace Lie.Client.Domain
 		{
 			// Guarded so that a repeated Dispose does not detach handlers twice.
 			if (this.Disposed) return;
-			// Detaches the weak handlers on the child wrappers; the localization subscription is
-			// not removed here.
+			// Detaches the weak handlers on the child wrappers and the localization subscription.
 			this.InvalidateAllLcaTables();
+			LocalizationHelper.LocalizationChanged -= this.LocalizationHelperOnLocalizationChanged;
 			base.Dispose(disposeManaged);
 		}
 

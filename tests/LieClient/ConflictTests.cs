@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Lie.Client.Domain;
+using Talsara.Localization;
 using VeldaZo;
 using VeldaZo.Enums;
 using VeldaZo.Tools;
@@ -24,7 +26,11 @@ namespace Lie.Tests.LieClient
             Assert.False(wrapper.CheckForConflicts(local.DeepCopy()));
             Assert.Null(wrapper.ConflictedDataAsViewModel);
             Assert.True(wrapper.CheckForConflicts(server));
-            Assert.NotNull(wrapper.ConflictedDataAsViewModel);
+            LcaWrapper serverView = wrapper.ConflictedDataAsViewModel;
+            serverView.Dispose();
+            // The static event must no longer hold the disposed server view.
+            var localizationChanged = (Delegate)typeof(LocalizationHelper).GetField("_localizationChanged", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.DoesNotContain(localizationChanged.GetInvocationList(), handler => handler.Target == serverView);
 
             wrapper.AdoptServerVersion();
 
