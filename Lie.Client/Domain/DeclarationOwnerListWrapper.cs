@@ -136,7 +136,7 @@ namespace Lie.Client.Domain
                 var selectedContactInfo = selectedOwner.Data.DeepCopy();
                 var dialog = new ContactEditorDialog(data: selectedContactInfo, epdId: Document.Data.Epd2LanguageId, authorId: null, lcaOwnerId: selectedContactInfo.Id);
                 await DialogManager.ShowMetroDialogAsync(MainWindow.Instance, dialog);
-            } , ()=> Enabled && SelectedOwner != null && MainViewModel.Instance.IsLoggedIn );
+            } , ()=> Enabled && Document != null && SelectedOwner != null && MainViewModel.Instance.IsLoggedIn );
 
 
         }
@@ -198,12 +198,11 @@ namespace Lie.Client.Domain
                     return null;
                 }
 
-                if (SelectedOwner == null)
+                if (SelectedOwner?.Logo == null)
                 {
                     return null;
                 }
 
-                // Throws if the selected owner's Logo is null.
                 return Path.Combine(AssetFolder, SelectedOwner.Logo);
             }
         }

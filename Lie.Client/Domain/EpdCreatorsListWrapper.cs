@@ -120,7 +120,7 @@ namespace Lie.Client.Domain
                 var author = FlexibleSerializer.DeepCopy(selectedAuthor.Data);
                 var dialog = new ContactEditorDialog(author, Document.Data.Epd2LanguageId, author.Id, null);
                 await MainWindow.Instance.ShowMetroDialogAsync(dialog);
-            }, () => Enabled && SelectedAuthor != null && MainViewModel.Instance.IsLoggedIn);
+            }, () => Enabled && Document != null && SelectedAuthor != null && MainViewModel.Instance.IsLoggedIn);
         }
         #endregion
 
