@@ -103,8 +103,8 @@ namespace Talsara.Wpf.Converter
                         // The first value minus all the others: 10, 3 and 2 give 5.
                         return doubles.FirstOrDefault() - doubles.Skip(1).Sum();
                     case Operator.Multiplicate:
-                        // An empty list makes Aggregate throw.
-                        return doubles.Aggregate((product, value) => product * value);
+                        // An empty list gives 0, as for Add and Subtract.
+                        return doubles.DefaultIfEmpty().Aggregate((product, value) => product * value);
                     case Operator.Divide:
                         // A zero divisor, the first value excepted, gives NaN. Example: 100, 5 and
                         // 2 give 10.
@@ -113,14 +113,14 @@ namespace Talsara.Wpf.Converter
                             return Double.NaN;
                         }
 
-                        return doubles.Aggregate((product, value) => product / value);
+                        return doubles.DefaultIfEmpty().Aggregate((product, value) => product / value);
                     case Operator.MathMin:
-                        // Min, Max and Average throw when no value could be parsed.
-                        return doubles.Min();
+                        // Min, Max and Average give 0 when no value could be parsed.
+                        return doubles.DefaultIfEmpty().Min();
                     case Operator.MathMax:
-                        return doubles.Max();
+                        return doubles.DefaultIfEmpty().Max();
                     case Operator.MathAverage:
-                        return doubles.Average();
+                        return doubles.DefaultIfEmpty().Average();
                 }
             }
 
