@@ -170,8 +170,10 @@ namespace Talsara.Wpf
             try
             {
                 // Assigns the field directly, so the setter raises no notification here; the
-                // finally block raises it once loading is cleared.
+                // finally block raises it. Loading is cleared first so that the callback reads the
+                // new value, as on the STA path.
                 value = ((Func<T>) iar.AsyncState).EndInvoke(iar);
+                loading = false;
                 OnLoaded(value);
             }
             catch (Exception e)

@@ -39,7 +39,9 @@ namespace Lie.Tests.TalsaraWpf
         {
             var loaded = new ManualResetEventSlim();
             string handedOver = null;
-            var lazy = new BetterLazy<string>(() => "content", s => handedOver = s);
+            string readInCallback = null;
+            BetterLazy<string> lazy = null;
+            lazy = new BetterLazy<string>(() => "content", s => { handedOver = s; readInCallback = lazy.Value; });
             // The value is announced once the load has ended, after the callback.
             lazy.PropertyChanged += (s, e) => loaded.Set();
 
@@ -47,6 +49,7 @@ namespace Lie.Tests.TalsaraWpf
             Assert.True(loaded.Wait(30000));
 
             Assert.Equal("content", handedOver);
+            Assert.Equal("content", readInCallback);
             Assert.Equal("content", lazy.Value);
         }
 
