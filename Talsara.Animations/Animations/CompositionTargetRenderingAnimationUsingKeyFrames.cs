@@ -210,13 +210,12 @@ namespace Talsara.Animations.Animations
         {
             skipToFill = false;
             IsRunning = false;
-            // Resetting also nulls the target and keyframes, so PerformNextOnTarget does nothing
-            // afterwards and PerformNext throws until Begin is called again.
+            // Resetting nulls the keyframes, so PerformNext throws until Begin is called again.
+            // The target stays for the next run; only Dispose drops it.
             StartAt = DateTime.MinValue;
             KeyFrames = null;
             AbortCallback = null;
             CompletedCallback = null;
-            Target = null;
             IsEnded = true;
         }
 
@@ -227,6 +226,7 @@ namespace Talsara.Animations.Animations
                 if (bDisposing)
                 {
                     Reset();
+                    Target = null;
                 }
 
                 Disposed = true;
