@@ -170,6 +170,7 @@ namespace Talsara.Animations.Controls
             }
 
             self.SetItemSource(args.NewValue);
+            self.UpdateItemPositions();
         }
 
         private static void OnParkingPositionChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
