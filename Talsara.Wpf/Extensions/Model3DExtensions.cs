@@ -70,11 +70,12 @@ namespace Talsara.Wpf.Extensions
 				throw new ArgumentNullException("model");
 			}
 
-			// Bounds are read before the transform is cleared, so the offset comes from the
-			// transformed position; any rotation or scale in the old transform is then dropped.
-			Rect3D bounds = model.Bounds;
-
+			// The transform is cleared before the bounds are read, so the offset comes from the
+			// untransformed geometry it is applied to; any rotation or scale in the old transform
+			// is dropped.
 			model.Transform = null;
+
+			Rect3D bounds = model.Bounds;
 
 			// Moving by the negated bounds corner places the minimum corner at the origin, e.g. a
 			// corner at (2,-1,5) gives the translation (-2,1,-5).
