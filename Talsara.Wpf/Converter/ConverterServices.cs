@@ -101,8 +101,12 @@ namespace Talsara.Wpf.Converter
                         return new System.Windows.GridLength(dResult);
                     }
 
-                    // An unparsable text gives null; a numeric value gives a fixed pixel length,
-                    // never Auto or star.
+                    if (oValue is System.Windows.GridLength)
+                    {
+                        return oValue;
+                    }
+
+                    // An unparsable text gives null; a numeric value gives a fixed pixel length.
                     return null;
                 }
             }
