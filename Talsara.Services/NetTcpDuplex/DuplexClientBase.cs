@@ -99,7 +99,7 @@ namespace Talsara.Services.NetTcpDuplex
                 var debugBehavior = this.ServiceHost.Description.Behaviors.FirstOrDefault(o => o.GetType() == typeof(ServiceDebugBehavior)) as ServiceDebugBehavior;
                 if (debugBehavior != null)
                 {
-                    debugBehavior.IncludeExceptionDetailInFaults = true;
+                    debugBehavior.IncludeExceptionDetailInFaults = false;
                 }
 
                 this.ServiceHost.Open();
